@@ -1,0 +1,34 @@
+using ZennoRix.Tools;
+
+namespace ZennoRix.Devices
+{
+    /// <summary>
+    /// UART-USB device descriprion
+    /// </summary>
+    public class FTDIDevDescr : DevDescr
+    {
+        private uint mFlashVersion;
+
+        /// <summary>
+        /// Gets the FLASH version
+        /// </summary>
+        public uint FlashVersion
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mFlashVersion; }
+        }
+
+        /// <summary>
+        /// Gets or sets the "in bootloader mode" flag
+        /// This one is for compatibility with IP, this one is not allowed
+        /// to be after reboot.
+        /// </summary>
+        public override bool BLMode
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mBootloader; }
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+set { mBootloader = value; }
+        }
+    }
+}

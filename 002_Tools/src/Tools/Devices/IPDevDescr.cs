@@ -1,0 +1,60 @@
+using System.Net;
+
+namespace ZennoRix.Devices
+{
+    /// <summary>
+    /// IP device description
+    /// </summary>
+    public class IPDevDescr : DevDescr
+    {
+        private System.Net.IPAddress mDevAddress;
+        private System.Net.IPAddress mSubnetMask;
+        private System.Net.IPAddress mIntAddress;
+        private System.Net.IPAddress mIntSubnetMask;
+        private bool mDHCP;
+
+        /// <summary>
+        /// Gets the IP address of the device
+        /// </summary>
+        public IPAddress Address
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mDevAddress; }
+        }
+
+        /// <summary>
+        /// Gets the subnet mask where device is in
+        /// </summary>
+        public IPAddress DevSubnetMask
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mSubnetMask; }
+        }
+
+        /// <summary>
+        /// Gets the IP address of interface where we see the device
+        /// </summary>
+        public IPAddress Interface
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mIntAddress; }
+        }
+
+        /// <summary>
+        /// Gets the subnet mask of the network interface where we see the device
+        /// </summary>
+        public IPAddress InterfaceSubnetMask
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mIntSubnetMask; }
+        }
+        /// <summary>
+        /// Gets the DHCP flag, if device has IP set by DHCP
+        /// </summary>
+        public bool DHCP
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mDHCP; }
+        }
+    }
+}

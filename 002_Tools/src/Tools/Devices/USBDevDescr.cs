@@ -1,0 +1,30 @@
+using System;
+
+namespace ZennoRix.Devices
+{
+    /// <summary>
+    /// USB device description
+    /// </summary>
+    public class USBDevDescr : DevDescr
+    {
+        private UInt16 mVID;
+        private UInt16 mPID;
+
+        /// <summary>
+        /// Gets the Vendor ID (VID)
+        /// </summary>
+        public UInt16 VID
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mVID; }
+        }
+        /// <summary>
+        /// Gets the product ID (PID)
+        /// </summary>
+        public UInt16 PID
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+get { return mPID; }
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using System.Text;
+using ZennoRix.Communication;
+using ZennoRix.Devices;
+using PacketHandling;
+
+namespace SerialPortLink
+{
+	/// <summary>
+	/// Обмен с загрузчиком через последовательный порт
+	/// </summary>
+	internal class SerialPortTransport : TransportBase
+	{
+		private SerialPort port;
+		private Stream stream;
+		private IPacketChecker protocol;
+
+		public SerialPortTransport(DevDescr descr)
+		{
+			UARTDevDescr dev = descr as UARTDevDescr;
+			port = new SerialPort(dev.PortName);
+			port.NewLine = Environment.NewLine;
+			port.Encoding = Encoding.Default;
+			port.BaudRate = 57600;
+
+			protocol = new PacketChecker(descr);
+		}
+
+		public bool TryOpen()
+		{
+			try
+			{
+				port.Open();
+			}
+			catch
+			{
+				return false;
+			}
+			stream = port.BaseStream;
+			return true;
+		}
+
+		public void Close2()
+		{
+			port.Close();
+		}
+
+		/// <summary>
+		/// Передача данных в порт
+		/// </summary>
+		/// <param name="data">Массив данных</param>
+		public void Write2(byte[] data)
+		{
+		  port.Write(data, 0, data.Length);
+		}
+		
+		private byte waitByte()
+		{
+		  return (byte) port.ReadByte();
+		}
+		
+		private char waitChar()
+		{
+		  return (char) port.ReadChar();
+		}
+
+		/// <summary>
+		/// Считывание массива данных из порта
+		/// </summary>
+		/// <param name="timeout">тайм-аут ожидания первого байта, мс</param>
+		/// <returns>Массив данных</returns>
+		/// <exception cref="NoAnswerException">Тайм-аут обращения</exception>
+		public byte[] ReadPacket(int timeout)
+		{
+			port.ReadTimeout = timeout;
+			int length1 = 1000;//заведомо больше размера посылки
+			int cnt = 0;
+			byte[] data = new byte[length1];
+			try
+			{
+				data[cnt] = waitByte();
+				cnt++;
+			}
+			catch
+			{
+				throw new NoAnswerException();
+			}
+			try
+			{
+				port.ReadTimeout = 150;
+				for (; cnt < length1; cnt++)
+				{
+					data[cnt] = waitByte();
+				}
+			}
+			catch (TimeoutException)
+			{
+				byte[] buf = new byte[cnt];
+				Array.Copy(data, buf, cnt);
+				byte[] dat = protocol.parse(buf);
+				if (dat == null) throw new NoAnswerException();
+				return dat;
+			}
+			catch
+			{
+				throw new NoAnswerException();
+			}
+			return null;
+		}
+	}
+}

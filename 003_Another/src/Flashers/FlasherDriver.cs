@@ -1,0 +1,274 @@
+using System;
+using ZennoRix.Devices;
+using ZennoRix.Flashers;
+
+namespace Flashing
+{
+	partial class FlasherDriver : IFlasher
+	{
+		/// <summary>
+		/// Устройство, прошиваемое в данный момент
+		/// </summary>
+		private DevDescr _Dev;
+
+		/// <summary>
+		/// Транспорт
+		/// </summary>
+		private readonly TransportBase _Transport;
+
+		private readonly FlasherBase _tm;
+
+		private FlasherProgress _Progress;
+
+		private FlasherCompleted _Completed;
+
+		/// <summary>
+		/// Конструктор
+		/// </summary>
+		/// <param name="device">Устройство, которое прошивается</param>
+		/// <param name="transport">Транспорт</param>
+		/// <param name="protocol">Протокол обмена с устройством</param>
+		public FlasherDriver(DevDescr device, TransportBase transport, FlasherBase protocol)
+		{
+			_Dev = device;
+			_Transport = transport;
+			_tm = protocol;
+		}
+
+		/// <summary>
+		/// Выполнить прошивку
+		/// </summary>
+		/// <param name="body">Образ прошивки</param>
+		public void Program(byte[] body)
+		{
+			ExecuteCallback execute = null;
+			AsyncCallback completed = null;
+
+			execute = DoProgram;
+			completed = OnProgramCompleted;
+
+			execute.BeginInvoke(body, completed, null);
+		}
+
+		// Обработка запросов
+		private bool DoProgram(byte[] body)
+		{
+			bool success = false;
+			FlashResult result = FlashResult.FE_SUCCESS;
+
+			try
+			{
+				_Transport.WjKMIkhIYM();
+
+				result = Flasher_BootCommand();
+
+				if (result != FlashResult.FE_SUCCESS)
+				{
+					RaiseCompleted(result, (string)ResourceLookup.NQOfv2ZR9l(0));
+
+					success = false;
+				}
+				else
+				{
+					result = Flasher_HeapStack(body);
+
+					if (result != FlashResult.FE_SUCCESS)
+					{
+						RaiseCompleted(result, (string)ResourceLookup.NQOfv2ZR9l(84));
+
+						success = false;
+					}
+					else
+					{
+						result = Flasher_BootStack();
+
+						if (result == FlashResult.FE_NO_ANSWER)
+						{
+							result = FlashResult.FE_SUCCESS;
+						}
+
+						RaiseCompleted(FlashResult.FE_SUCCESS);
+						success = true;
+					}
+				}
+			}
+			catch (FlasherException ex)
+			{
+				FlashResult error = result != FlashResult.FE_SUCCESS ? result : FlashResult.FE_UNKNOWN;
+
+				RaiseCompleted(error, ex.Message);
+
+				success = false;
+			}
+
+			return success;
+		}
+
+		// Обработка завершения (сброс транспорта)
+		private void OnProgramCompleted(IAsyncResult asyncResult)
+		{
+			_Transport.JXVMOlvbD0();
+		}
+
+		// Подготовка устройства к записи
+		private FlashResult Flasher_BootCommand()
+		{
+			uint? offset = null;
+
+			try
+			{
+				return SendPacket((byte[])_tm.BuildWritePreparePacket(_Dev), ref offset);
+			}
+			catch (NoAnswerException)
+			{
+				return SendPacket((byte[])_tm.BuildWritePreparePacket(_Dev), ref offset);
+			}
+			catch (Exception ex)
+			{
+				FlashResult result = FlashResult.FE_WRITE_PREP_FAILED;
+				RaiseCompleted(result, ex.Message);
+				return result;
+			}
+		}
+
+		// Запуск устройства после записи
+		private FlashResult Flasher_BootStack()
+		{
+			uint? offset = null;
+
+			try
+			{
+				return SendPacket((byte[])_tm.BuildStartPacket(_Dev), ref offset);
+			}
+			catch (NoAnswerException)
+			{
+				return FlashResult.FE_NO_ANSWER;
+			}
+		}
+
+		// Запись данных блоками по 1024 байта
+		private FlashResult Flasher_HeapStack(byte[] body)
+		{
+			int left;
+			uint? offset;
+			byte[] packet = null;
+			FlashResult result;
+			int size;
+
+			left = body.Length;
+			offset = 0;
+
+			while (left > 0)
+			{
+				if (_Progress != null)
+				{
+					_Progress(body.Length, left);
+				}
+
+				size = left > 1024 ? 1024 : left;
+				packet = (byte[])_tm.BuildDataPacket(_Dev, body, offset.Value, size, size == left);
+				result = SendPacket(packet, ref offset);
+
+				if (result != FlashResult.FE_SUCCESS)
+					return result;
+
+				left = (int)(body.Length - offset.Value);
+			}
+
+			if (_Progress != null)
+			{
+				_Progress(body.Length, 0);
+			}
+
+			return FlashResult.FE_SUCCESS;
+		}
+
+		// Отправка пакета и ожидание ответа устройства
+		private FlashResult SendPacket(byte[] packet, ref uint? nextOffset)
+		{
+			int sendAttempts;
+			int readAttempts;
+			int received;
+			int timeout;
+			FlashResult result;
+			FlashCommand command;
+			byte[] answer;
+			object response;
+			ResultWrite written;
+
+			sendAttempts = 3;
+			result = FlashResult.FE_SUCCESS;
+
+			if (_tm is FlashProtocol)
+			{
+				command = (FlashCommand)packet[6];
+			}
+			else
+			{
+				command = (FlashCommand)packet[0];
+			}
+
+			while (true)
+			{
+				_Transport.hCoM8YQVrh(packet);
+				readAttempts = 5;
+
+				do
+				{
+					timeout = _Dev.MediaType == DevMediaType.NAND && command == FlashCommand.Write ? 8000 : 2000;
+
+					answer = (byte[])_Transport.FxTMWPCVCC(timeout);
+					received = answer == null ? 0 : answer.Length;
+
+					if (received > 0)
+					{
+						response = _tm.ParseResponse(_Dev, command, answer);
+
+						if (response is FlashResult)
+						{
+							result = (FlashResult)response;
+
+							if (result == FlashResult.FE_WRONG_CMD_RESPONSE)
+								break;
+						}
+						else
+						{
+							result = FlashResult.FE_SUCCESS;
+
+							if (nextOffset.HasValue)
+							{
+								written = response as ResultWrite;
+
+								if (written != null)
+								{
+									nextOffset = written.next_offset;
+								}
+							}
+
+							received = 0;
+						}
+					}
+				}
+				while (received > 0 && readAttempts-- > 0);
+
+				if (sendAttempts-- <= 0 || result == FlashResult.FE_SUCCESS)
+					break;
+			}
+
+			return result;
+		}
+
+		private void ThrowError(string message)
+		{
+			throw new FlasherException(message);
+		}
+
+		private void RaiseCompleted(FlashResult result, string message = null)
+		{
+			if (_Completed != null)
+			{
+				_Completed(_Dev, result == FlashResult.FE_SUCCESS, message);
+			}
+		}
+	}
+}

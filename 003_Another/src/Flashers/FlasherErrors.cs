@@ -1,0 +1,7 @@
+namespace FlasherErrors
+{
+	///Исключение, возникающие во время прошижки
+	class LocalizedFlasherException : ZennoRix.Flashers.FlasherException
+	{
+	}
+}

@@ -1,0 +1,69 @@
+using ZennoRix.Communication;
+using ZennoRix.Devices;
+using ZennoRix.Flashers;
+using PacketParsing;
+
+namespace UsbDescriptorLink
+{
+	/// <summary>
+	/// Обмен с загрузчиком по USB.
+	/// </summary>
+	internal class UsbDescriptorTransport : TransportBase
+	{
+		private CommUSB port;
+		private ushort vid;
+		private ushort pid;
+		private string serial;
+		private PacketChecker protocol;
+
+		public UsbDescriptorTransport(DevDescr descr)
+		{
+			USBDevDescr dev = descr as USBDevDescr;
+			port = new CommUSB();
+			pid = dev.PID;
+			vid = dev.VID;
+			serial = dev.SerialStr;
+
+			protocol = new PacketChecker(descr);
+		}
+
+		public bool TryOpen()
+		{
+			bool result = port.open(vid, pid, serial);
+			port.write_timeout = 300;
+			return result;
+		}
+
+		public void Close()
+		{
+			port.close();
+		}
+
+		public void Write(byte[] data)
+		{
+			port.send(data);
+		}
+
+		public byte[] ReadPacket(int timeout)
+		{
+			port.read_timeout = timeout;
+			try
+			{
+				byte[] data = (byte[])port.read();
+				if (data != null)
+				{
+					return data;
+				}
+				throw new NoAnswerException();
+			}
+			catch (CommTimeoutException)
+			{
+				throw new NoAnswerException();
+			}
+			catch (CommException ex)
+			{
+				throw new FlasherException(ex.ToString());
+			}
+		}
+	}
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Net;
+using ZennoRix.Communication;
+using ZennoRix.Tools;
+using ZennoRix.Flashers;
+
+
+namespace ZennoRix.Flashers
+{
+    /// <summary>
+    /// Represent the answer to write operation, including the next offset
+    /// to write to.
+    /// </summary>
+    public class ResultWrite
+    {
+        /// <summary>
+        /// Next offset to write to
+        /// </summary>
+        public uint next_offset;
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ResultWrite() {}
+    }
+
+    /// <summary>
+    /// Represent the answer to version request.
+    /// </summary>
+    public class ResultVersion
+    {
+        /// <summary>
+        /// Version of the flasher
+        /// </summary>
+        public FlashVer version;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ResultVersion() {}
+    }
+}
+
+namespace fbMxQLtjmh5QMeSnXk
+{
+    class FlasherXcpUdp : TransportBase
+    {
+        object udp;
+        object ip;
+
+        public FlasherXcpUdp(IPAddress ip)
+        {
+            this.udp = new CommUDP();
+            this.ip = ip;
+        }
+
+        public bool   Open()                        { return ((CommUDP) udp).open(ip.ToString(), 5002); }
+        public void   Close()                       { ((CommUDP) udp).close(); }
+        public void   Send(byte[] b)                { ((CommUDP) udp).send(b); }
+        public byte[] Receive(int timeout)          {
+            
+            ((CommUDP) udp).read_timeout = timeout;
+            try {
+                byte[] tmp = (byte[]) ((CommUDP) udp).read();
+                if  (tmp != null) return tmp;
+                else              throw new NoAnswerException();
+            }
+            catch(CommTimeoutException)
+            {
+                throw new NoAnswerException();
+            }
+            catch(CommException e)
+            {
+                throw new FlasherException(e.ToString());
+            }
+        }
+    }
+}

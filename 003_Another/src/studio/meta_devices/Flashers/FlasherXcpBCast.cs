@@ -1,0 +1,71 @@
+using System;
+using ZennoRix.Communication;
+using ZennoRix.Devices;
+using ZennoRix.Flashers;
+using PacketParsing;
+using System.Net.Sockets;
+using System.Net;
+
+namespace UdpDeviceLink
+{
+    class BroadcastTransport : TransportBase
+    {
+        object udp;
+        object checker;
+
+        public BroadcastTransport(DevDescr desc)
+        {
+            IPDevDescr ipdesc = desc as IPDevDescr;
+            this.udp = new UdpClient(new IPEndPoint(ipdesc.Interface, 0));
+            this.checker = new PacketChecker(desc);
+        }
+
+
+        public bool Open()                          { return true; }
+        public void Close()                         {              }
+        public void Send2(byte[] b)                 {
+            IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, 5002);
+            ((UdpClient)udp).Send(b, b.Length, ep);
+        }
+        
+        public byte[] Receive2(int timeout)
+        {
+            int slice = timeout;
+            if (slice >= 150) slice = 150;
+
+            DateTime end = DateTime.Now.AddMilliseconds(timeout);
+            while (DateTime.Now.Ticks < end.Ticks)
+            {
+                byte[] ret = null;
+                try
+                {
+                    ret = read_ex(slice);
+                    if (ret != null) return ret;
+                }
+                catch(CommTimeoutException) {}
+                catch (CommException e)
+                {
+                    throw new FlasherException(e.ToString());
+                }
+            }
+
+            throw new NoAnswerException();
+         }
+
+        private byte[] read_ex(int timeout)
+        {
+            try
+            {
+                ((UdpClient)this.udp).Client.ReceiveTimeout = timeout;
+                IPEndPoint ep = new IPEndPoint(IPAddress.Any, 5002);
+                byte[] datarec = (byte[])((IPacketChecker)checker).parse(((UdpClient)this.udp).Receive(ref ep));
+                if (datarec != null)  return datarec;
+                else                  throw new CommTimeoutException();
+            }
+            catch (SocketException)
+            {
+                throw new CommTimeoutException();
+            }
+        }
+    }
+}
