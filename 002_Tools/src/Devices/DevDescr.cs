@@ -8,7 +8,7 @@ namespace ZennoRix.Devices
   public partial class DevDescr : IComparable
   {
     private DevTypes mType;
-    private DevMediaType mMedia;
+    protected DevMediaType mMedia;
     private uint mSerialNumber;
     private string mSerialStr;
     private FlashVer mVersion;
@@ -50,7 +50,6 @@ namespace ZennoRix.Devices
     }
     public DevDescr(DevDescr aSrc)
     {
-      RSUv76Yen451xGguJQ(this);
       mVersion = new FlashVer(aSrc.mVersion.VerInt);
       this.mType = aSrc.mType;
       this.mMedia = aSrc.mMedia;
@@ -61,7 +60,6 @@ namespace ZennoRix.Devices
     }
     public DevDescr(DevTypes a_type, DevMediaType a_media, FlashVer a_version, uint a_serial, bool a_bootloader)
     {
-      RSUv76Yen451xGguJQ(this);
       mVersion = a_version;
       mType = a_type;
       mMedia = a_media;
@@ -72,7 +70,6 @@ namespace ZennoRix.Devices
     }
     public DevDescr(DevTypes a_type, DevMediaType a_media, FlashVer a_version, string a_serial, bool a_bootloader)
     {
-      RSUv76Yen451xGguJQ(this);
       mVersion = a_version;
       mType = a_type;
       mMedia = a_media;
@@ -83,7 +80,6 @@ namespace ZennoRix.Devices
     }
     public DevDescr(string aIdString)
     {
-      RSUv76Yen451xGguJQ(this);
       try
       {
         mOrigStr = aIdString;
@@ -605,9 +601,20 @@ namespace ZennoRix.Devices
     {
       return FullDescription.GetHashCode();
     }
+    private static readonly System.Collections.Generic.Dictionary<int, string> mStrings = new System.Collections.Generic.Dictionary<int, string>
+    {
+      { 0, "0x" }, { 8, "X8" }, { 16, "ZennoRixDevDescr" }, { 52, "BOOTLOADER" }, { 74, "?" },
+      { 80, "ETH" }, { 90, "FTDI" }, { 102, "UART" }, { 114, "USB" },
+      { 124, "PLCM4x" }, { 140, "PLCM-LPT2" }, { 162, "PLCM-LPT" }, { 182, "PLCM-E1b" }, { 202, "PLCM-E1" },
+      { 220, "PLC-M-E1" }, { 240, "PLCM-E3" }, { 258, "PLCM-E4" }, { 276, "PLC230" }, { 292, "Pendant" },
+      { 314, "TH1" }, { 324, "THC-TH1" }, { 342, "THC-THC1" }, { 362, "THC01" }, { 376, "THC " }, { 388, "GC1" },
+      { 398, "PLX1" }, { 410, "PLD880 G2" }, { 432, "PLDS880" }, { 450, "PLD8220 G3" }, { 474, "PLD545 G4" },
+      { 496, "PLS15220" }, { 516, "PLCS-L" }, { 532, "PLC002" }, { 548, "PLC001" },
+      { 564, "Unknown device" }, { 604, "Unknown" }, { 622, "Bootloader: " }
+    };
     internal static string GetStringResource(int aId)
     {
-      return (string)vE34fqt70tqqHfhvpw.ohRxnB4tlSEY1ttLDE.yhFaHs3MQy(aId);
+      return mStrings[aId];
     }
   }
 }

@@ -9,6 +9,12 @@ namespace ZennoRix.Devices
     {
         private uint mFlashVersion;
 
+        public FTDIDevDescr(DevTypes a_type, FlashVer a_version, string a_serial, bool a_bootloader)
+            : base(a_type, DevMediaType.Backup_USB, a_version, a_serial, a_bootloader)
+        {
+            mFlashVersion = a_version.VerInt;
+        }
+
         /// <summary>
         /// Gets the FLASH version
         /// </summary>

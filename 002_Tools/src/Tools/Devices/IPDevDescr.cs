@@ -13,6 +13,17 @@ namespace ZennoRix.Devices
         private System.Net.IPAddress mIntSubnetMask;
         private bool mDHCP;
 
+        public IPDevDescr(string a_idString, IPAddress a_device, IPAddress a_deviceMask, IPAddress a_iface, IPAddress a_ifaceMask, bool a_dhcp)
+            : base(a_idString)
+        {
+            mMedia = DevMediaType.UDP;
+            mDevAddress = a_device;
+            mSubnetMask = a_deviceMask;
+            mIntAddress = a_iface;
+            mIntSubnetMask = a_ifaceMask;
+            mDHCP = a_dhcp;
+        }
+
         /// <summary>
         /// Gets the IP address of the device
         /// </summary>

@@ -10,6 +10,14 @@ namespace ZennoRix.Devices
         private UInt16 mVID;
         private UInt16 mPID;
 
+        public USBDevDescr(string a_idString, UInt16 a_vid, UInt16 a_pid)
+            : base(a_idString)
+        {
+            mMedia = DevMediaType.USB;
+            mVID = a_vid;
+            mPID = a_pid;
+        }
+
         /// <summary>
         /// Gets the Vendor ID (VID)
         /// </summary>
