@@ -610,7 +610,7 @@ namespace ZennoRix.Devices
       { 314, "TH1" }, { 324, "THC-TH1" }, { 342, "THC-THC1" }, { 362, "THC01" }, { 376, "THC " }, { 388, "GC1" },
       { 398, "PLX1" }, { 410, "PLD880 G2" }, { 432, "PLDS880" }, { 450, "PLD8220 G3" }, { 474, "PLD545 G4" },
       { 496, "PLS15220" }, { 516, "PLCS-L" }, { 532, "PLC002" }, { 548, "PLC001" },
-      { 564, "Unknown device" }, { 604, "Unknown" }, { 622, "Bootloader: " }
+      { 564, "ZennoRixDevDescr,Unknown device" }, { 604, "Unknown" }, { 622, "Bootloader: " }
     };
     internal static string GetStringResource(int aId)
     {

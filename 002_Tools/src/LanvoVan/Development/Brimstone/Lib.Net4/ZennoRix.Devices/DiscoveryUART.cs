@@ -270,7 +270,8 @@ namespace ZennoRix.Devices
                 data[offset] = (char)port.ReadChar();
                 offset++;
                 port.ReadTimeout = 20;
-                offset += port.Read(data, offset, data.Length - offset);
+                while (offset < data.Length)
+                    data[offset++] = (char)port.ReadChar();
             }
             catch (TimeoutException)
             { } 

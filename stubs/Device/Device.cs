@@ -1,0 +1,329 @@
+// Device stand-in: no ZennoRix device can be had here, so one process plays one device on one face and answers
+// with what it computes from what it receives. It keeps what is flashed and writes it to image=FILE on Start.
+//   Device.exe FACE TYPE SERIAL VERSION BLVERSION [boot] [addr=127.0.0.2] [mask=255.0.0.0] [usb=PORT]
+//              [vid=0403] [pid=8961] [image=FILE] [flash=BYTES]
+// FACE: udp  - discovery on port 5001, boot-loader on port 5002, at addr (and broadcasts)
+//       usb  - the USB face that stubs/LibUsbDotNet reaches on loopback UDP port usb=PORT
+//       uart - stdin/stdout, behind a pty from socat (stubs/lab.sh)
+// TYPE is a DevTypes name, SERIAL hex (ftdi: the FTDI serial); BLVERSION's major number (2 or 3) is the boot-loader's protocol.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using ZennoRix.Devices;
+using ZennoRix.Tools;
+
+namespace ZennoRix.Lab
+{
+	class Device
+	{
+		// boot-loader commands and error codes
+		const byte VERSION = 0, START = 1, WRITE = 2, WRITE_PREPARE = 3;
+		const byte ERR_UNSUPPORTED_CMD = 4, ERR_WRONG_OFFSET = 6, ERR_NOT_FIT = 8, ERR_WRONG_PACKET = 10;
+
+		static DevTypes m_Type;
+		static uint m_Serial;
+		static string m_SerialStr;
+		static FlashVer m_Ver;
+		static FlashVer m_BlVer;
+		static bool m_Boot;
+		static Dictionary<string, string> m_Opt;
+		static MemoryStream m_Image = new MemoryStream();
+		static CRCTool m_Crc16 = new CRCTool();
+		static CRCTool m_Crc32 = new CRCTool();
+
+		static void Main(string[] args)
+		{
+			m_Type = (DevTypes)Enum.Parse(typeof(DevTypes), args[1]);
+			m_SerialStr = args[2];
+			uint.TryParse(args[2], System.Globalization.NumberStyles.HexNumber, null, out m_Serial);
+			m_Ver = new FlashVer(args[3]);
+			m_BlVer = new FlashVer(args[4]);
+			m_Opt = args.Skip(5).Select(a => a.Split(new char[] { '=' }, 2)).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
+			m_Boot = m_Opt.ContainsKey("boot");
+			m_Crc16.Init(CRCTool.CRCCode.CRC16_CCITT_FFFF);
+			m_Crc32.Init((CRCTool.CRCCode)4);
+
+			switch (args[0])
+			{
+				case "udp": RunUdp(); break;
+				case "usb": RunUsb(); break;
+				default: RunSerial(); break;
+			}
+		}
+
+		static string Opt(string a_key, string a_default)
+		{
+			string value;
+			return m_Opt.TryGetValue(a_key, out value) ? value : a_default;
+		}
+
+		static string Name
+		{
+			get { return new DevDescr(m_Type, DevMediaType.Unknown, m_Ver, 0u, false).FullDescription.Split(',')[1]; }
+		}
+
+		static void Ready()
+		{
+			Console.Error.WriteLine("ready");
+		}
+
+		#region UDP face
+		static void RunUdp()
+		{
+			IPAddress addr = IPAddress.Parse(Opt("addr", "127.0.0.2"));
+			foreach (int port in new int[] { 5001, 5002 })
+			{
+				Socket uni = Bind(addr, port);
+				Socket bcast = Bind(IPAddress.Any, port);
+				Serve(uni, uni, port, addr);
+				Serve(bcast, uni, port, addr);
+			}
+			Ready();
+			Thread.Sleep(Timeout.Infinite);
+		}
+
+		static Socket Bind(IPAddress a_addr, int a_port)
+		{
+			Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+			s.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+			s.Bind(new IPEndPoint(a_addr, a_port));
+			return s;
+		}
+
+		// answers what rx receives through tx, which is bound to the device's own address
+		static void Serve(Socket rx, Socket tx, int port, IPAddress addr)
+		{
+			new Thread(() =>
+			{
+				byte[] buf = new byte[4096];
+				while (true)
+				{
+					EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+					int n = rx.ReceiveFrom(buf, ref from);
+					byte[] packet = buf.Take(n).ToArray();
+					byte[] answer;
+					lock (m_Image)
+					{
+						answer = port == 5001 ? Discovery(packet, addr) : BootLoader(packet);
+					}
+					if (answer != null)
+						tx.SendTo(answer, from);
+				}
+			}) { IsBackground = true }.Start();
+		}
+
+		// "5tW5": 16-byte header (address, DHCP word: 0 when DHCP, subnet mask, gateway), then the ID string
+		static byte[] Discovery(byte[] a_packet, IPAddress a_addr)
+		{
+			if (Encoding.ASCII.GetString(a_packet) != "5tW5")
+				return null;
+			string id = m_Boot ? Name + " BOOTLOADER," + m_SerialStr + "," + m_BlVer.VerStr : Name + "," + m_SerialStr + "," + m_Ver.VerStr;
+			byte[] answer = new byte[16];
+			a_addr.GetAddressBytes().CopyTo(answer, 0);
+			Convertor.UInt32ToArray(1, answer, 4);
+			IPAddress.Parse(Opt("mask", "255.0.0.0")).GetAddressBytes().CopyTo(answer, 8);
+			return answer.Concat(Encoding.ASCII.GetBytes(id)).ToArray();
+		}
+		#endregion
+
+		#region USB face
+		static void RunUsb()
+		{
+			Socket s = Bind(IPAddress.Loopback, int.Parse(Opt("usb", "7001")));
+			Ready();
+			byte[] buf = new byte[4096];
+			while (true)
+			{
+				EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+				byte[] packet = buf.Take(s.ReceiveFrom(buf, ref from)).ToArray();
+				byte[] answer;
+				if (Encoding.ASCII.GetString(packet) == "USB?")
+				{
+					string product = Name + (m_Boot ? " BOOTLOADER v" + m_BlVer.VerStr : " v" + m_Ver.VerStr) + " (" + m_SerialStr + ")";
+					answer = Encoding.ASCII.GetBytes("USB!" + Opt("vid", "0403") + "," + Opt("pid", "8961") + "," + m_SerialStr + "," + product);
+				}
+				else
+				{
+					answer = BootLoader(packet);
+				}
+				if (answer != null)
+					s.SendTo(answer, from);
+			}
+		}
+		#endregion
+
+		#region UART face
+		static void RunSerial()
+		{
+			Stream input = Console.OpenStandardInput();
+			Stream output = Console.OpenStandardOutput();
+			BlockingCollection<byte> received = new BlockingCollection<byte>();
+			new Thread(() =>
+			{
+				byte[] chunk = new byte[4096];
+				int n;
+				while ((n = input.Read(chunk, 0, chunk.Length)) > 0)
+				{
+					for (int i = 0; i < n; i++)
+						received.Add(chunk[i]);
+				}
+				received.CompleteAdding();
+			}) { IsBackground = true }.Start();
+			Ready();
+
+			List<byte> buf = new List<byte>();
+			while (!received.IsCompleted)
+			{
+				byte b;
+				bool silence = !received.TryTake(out b, 20);
+				if (!silence)
+				{
+					buf.Add(b);
+					continue;
+				}
+				foreach (byte[] answer in m_Boot ? UartBootLoader(buf) : UartText(buf))
+				{
+					output.Write(answer, 0, answer.Length);
+					output.Flush();
+				}
+			}
+		}
+
+		// application: the text queries of DiscoveryUART and DiscoveryPLC, one per burst
+		static IEnumerable<byte[]> UartText(List<byte> a_buf)
+		{
+			string text = Encoding.ASCII.GetString(a_buf.ToArray());
+			string hw = (((uint)m_Type << 24) | (m_Serial & 0xFFFFFF)).ToString("X8");
+			a_buf.Clear();
+			if (text == "*")
+				yield return Encoding.ASCII.GetBytes("X:" + hw + "\r\n");
+			else if (text == "S\n")
+				yield return Encoding.ASCII.GetBytes("32.01.23.00:" + m_Ver.VerStr + "\r\n");
+			else if (text == "$Q\r")
+				yield return Encoding.ASCII.GetBytes("DS" + hw + "\nDI" + m_Ver.VerStr + "\n");
+		}
+
+		// boot-loader: protocol 3 packets, and DiscoveryUART's 8-byte query (protocol 3 header without CRC)
+		static IEnumerable<byte[]> UartBootLoader(List<byte> a_buf)
+		{
+			while (a_buf.Count >= 8)
+			{
+				int len = a_buf[4] | a_buf[5] << 8;
+				if (len < 8 || len > 4096)
+				{
+					a_buf.RemoveAt(0);
+					continue;
+				}
+				byte[] frame = a_buf.Take(len + 2).ToArray();
+				bool query = len == 8 && (frame.Length < 10 || m_Crc16.crctablefast(frame, 8) != (ulong)(frame[8] | frame[9] << 8));
+				if (query)
+					frame = frame.Take(8).ToArray();
+				else if (frame.Length < len + 2)
+					break;
+				a_buf.RemoveRange(0, frame.Length);
+				byte[] answer = query ? (frame[0] == 1 && frame[3] == (byte)m_Type ? V3Answer(VERSION, 0, m_BlVer.VerInt) : null) : V3(frame);
+				if (answer != null)
+					yield return answer;
+			}
+			a_buf.Clear();
+		}
+		#endregion
+
+		#region boot-loader protocols
+		static byte[] BootLoader(byte[] a_packet)
+		{
+			if (!m_Boot)
+				return null;
+			return (m_BlVer.VerInt >> 24) == 2 ? V2(a_packet) : V3(a_packet);
+		}
+
+		// protocol 2: 4-byte commands; write = 2, address, CRC-32 of the data (top bit: last block), data
+		static byte[] V2(byte[] p)
+		{
+			if (p.Length == 4)
+			{
+				switch (p[0])
+				{
+					case VERSION: return Encoding.ASCII.GetBytes("BOOTLOADER v" + m_BlVer.VerStr);
+					case WRITE_PREPARE: m_Image.SetLength(0); return V2Answer(p[0], 0, 0);
+					case START: Start(); return V2Answer(p[0], 0, 0);
+				}
+				return V2Answer(p[0], ERR_UNSUPPORTED_CMD, 0);
+			}
+			if (p.Length < 12 || Convertor.ToUInt32(p, 0) != WRITE)
+				return null;
+			uint crc = (uint)m_Crc32.crctablefast(p, 12, p.Length - 12);
+			if ((crc & 0x7FFFFFFF) != (Convertor.ToUInt32(p, 8) & 0x7FFFFFFF))
+				return V2Answer(WRITE, ERR_WRONG_PACKET, crc);
+			return V2Answer(WRITE, Write(Convertor.ToUInt32(p, 4), p, 12, p.Length - 12), crc);
+		}
+
+		static byte[] V2Answer(byte a_cmd, byte a_err, uint a_value)
+		{
+			byte[] answer = new byte[16];
+			Convertor.UInt32ToArray(a_cmd, answer, 0);
+			Convertor.UInt32ToArray(a_err, answer, 4);
+			Convertor.UInt32ToArray(a_value, answer, 8);
+			Convertor.UInt32ToArray((uint)m_Image.Length, answer, 12);
+			return answer;
+		}
+
+		// protocol 3: serial (3 bytes), type, length, command, 0, [offset (3 bytes), flags, data], CRC-16
+		static byte[] V3(byte[] p)
+		{
+			if (p.Length < 10 || (Convertor.ToUInt32(p, 0) & 0xFFFFFF) != (m_Serial & 0xFFFFFF) || p[3] != (byte)m_Type)
+				return null;
+			int len = p[4] | p[5] << 8;
+			byte cmd = p[6];
+			if (len + 2 != p.Length || m_Crc16.crctablefast(p, len) != (ulong)(p[len] | p[len + 1] << 8))
+				return V3Answer(cmd, ERR_WRONG_PACKET, 0);
+			switch (cmd)
+			{
+				case VERSION: return V3Answer(cmd, 0, m_BlVer.VerInt);
+				case WRITE_PREPARE: m_Image.SetLength(0); return V3Answer(cmd, 0, 0);
+				case START: Start(); return V3Answer(cmd, 0, 0);
+				case WRITE:
+					byte err = len < 12 ? ERR_WRONG_PACKET : Write(Convertor.ToUInt32(p, 8) & 0xFFFFFF, p, 12, len - 12);
+					return V3Answer(cmd, err, (uint)m_Image.Length);
+			}
+			return V3Answer(cmd, ERR_UNSUPPORTED_CMD, 0);
+		}
+
+		static byte[] V3Answer(byte a_cmd, byte a_err, uint a_value)
+		{
+			byte[] answer = new byte[12];
+			Convertor.UInt32ToArray(m_Serial, answer, 0);
+			answer[3] = (byte)m_Type;
+			answer[4] = 12;
+			answer[5] = a_cmd;
+			answer[6] = a_err;
+			Convertor.UInt32ToArray(a_value, answer, 8);
+			return answer;
+		}
+
+		static byte Write(uint a_offset, byte[] p, int a_start, int a_count)
+		{
+			if (a_offset != m_Image.Length)
+				return ERR_WRONG_OFFSET;
+			if (a_offset + a_count > int.Parse(Opt("flash", "1048576")))
+				return ERR_NOT_FIT;
+			m_Image.Write(p, a_start, a_count);
+			return 0;
+		}
+
+		// leaves the boot-loader; the image is kept in image=FILE
+		static void Start()
+		{
+			if (m_Opt.ContainsKey("image"))
+				File.WriteAllBytes(m_Opt["image"], m_Image.ToArray());
+			m_Boot = false;
+		}
+		#endregion
+	}
+}
