@@ -5,6 +5,7 @@
 // FACE: udp  - discovery on port 5001, boot-loader on port 5002, at addr (and broadcasts)
 //       usb  - the USB face that stubs/LibUsbDotNet reaches on loopback UDP port usb=PORT
 //       uart - stdin/stdout, behind a pty from socat (stubs/lab.sh)
+//       ftdi - the same, with the FTDI boot-loader's text dialogue (uuencoded lines and checksums)
 // TYPE is a DevTypes name, SERIAL hex (ftdi: the FTDI serial); BLVERSION's major number (2 or 3) is the boot-loader's protocol.
 using System;
 using System.Collections.Concurrent;
@@ -32,6 +33,7 @@ namespace ZennoRix.Lab
 		static FlashVer m_Ver;
 		static FlashVer m_BlVer;
 		static bool m_Boot;
+		static string m_Face;
 		static Dictionary<string, string> m_Opt;
 		static MemoryStream m_Image = new MemoryStream();
 		static CRCTool m_Crc16 = new CRCTool();
@@ -49,7 +51,8 @@ namespace ZennoRix.Lab
 			m_Crc16.Init(CRCTool.CRCCode.CRC16_CCITT_FFFF);
 			m_Crc32.Init((CRCTool.CRCCode)4);
 
-			switch (args[0])
+			m_Face = args[0];
+			switch (m_Face)
 			{
 				case "udp": RunUdp(); break;
 				case "usb": RunUsb(); break;
@@ -185,9 +188,10 @@ namespace ZennoRix.Lab
 				if (!silence)
 				{
 					buf.Add(b);
-					continue;
+					if (m_Face != "ftdi" || b != '\n')
+						continue;
 				}
-				foreach (byte[] answer in m_Boot ? UartBootLoader(buf) : UartText(buf))
+				foreach (byte[] answer in m_Face == "ftdi" ? FtdiText(buf) : m_Boot ? UartBootLoader(buf) : UartText(buf))
 				{
 					output.Write(answer, 0, answer.Length);
 					output.Flush();
@@ -232,6 +236,85 @@ namespace ZennoRix.Lab
 					yield return answer;
 			}
 			a_buf.Clear();
+		}
+		#endregion
+
+		#region FTDI face
+		static List<byte> m_Block;
+		static uint m_BlockAddr;
+		static int m_BlockCount;
+		static uint m_Sum;
+		static int m_Lines;
+		static bool m_SumsOk;
+
+		static IEnumerable<byte[]> FtdiText(List<byte> a_buf)
+		{
+			int end;
+			while ((end = a_buf.IndexOf((byte)'\n')) >= 0)
+			{
+				string line = Encoding.ASCII.GetString(a_buf.Take(end).ToArray()).TrimEnd('\r');
+				a_buf.RemoveRange(0, end + 1);
+				string answer = FtdiLine(line);
+				if (answer != null)
+					yield return Encoding.ASCII.GetBytes(answer);
+			}
+		}
+
+		static string FtdiLine(string a_line)
+		{
+			if (m_Block != null)
+			{
+				// a block of "W address count": uuencoded lines, a checksum after every 20 lines and at the end
+				if (m_Lines < 20 && m_Block.Count < m_BlockCount)
+				{
+					byte[] data = UuDecode(a_line);
+					m_Block.AddRange(data);
+					m_Sum += (uint)data.Sum(b => b);
+					m_Lines++;
+					return null;
+				}
+				m_SumsOk &= a_line == m_Sum.ToString();
+				m_Sum = 0;
+				m_Lines = 0;
+				if (m_Block.Count < m_BlockCount)
+					return null;
+				byte err = m_SumsOk && m_Block.Count == m_BlockCount ? Write(m_BlockAddr, m_Block.ToArray(), 0, m_BlockCount) : ERR_WRONG_PACKET;
+				m_Block = err == 0 ? null : new List<byte>();   // a resend starts the block again
+				m_SumsOk = true;
+				return err == 0 ? "OK\n" : "RESEND\n";
+			}
+			string[] words = a_line.Split(' ');
+			switch (words[0])
+			{
+				case "?": return (m_Boot ? "BOOTLOADER\n" + Name + " v" + m_BlVer.VerStr : "APP READY\n" + Name + " v" + m_Ver.VerStr) + "\n";
+				case "BOOTLOADER": m_Boot = true; return null;
+				case "S": return m_Boot ? "0\n" : null;
+				case "G": if (m_Boot) Start(); return null;
+				case "W":
+					if (!m_Boot || words.Length != 3)
+						return null;
+					m_BlockAddr = uint.Parse(words[1]);
+					m_BlockCount = int.Parse(words[2]);
+					m_Block = new List<byte>();
+					m_SumsOk = true;
+					return "0\n";
+			}
+			return null;
+		}
+
+		static byte[] UuDecode(string a_line)
+		{
+			List<byte> data = new List<byte>();
+			for (int i = 1; i + 3 < a_line.Length; i += 4)
+			{
+				uint group = 0;
+				for (int d = 0; d < 4; d++)
+					group = group << 6 | (uint)((a_line[i + d] - 0x20) & 0x3F);
+				data.Add((byte)(group >> 16));
+				data.Add((byte)(group >> 8));
+				data.Add((byte)group);
+			}
+			return data.Take((a_line[0] - 0x20) & 0x3F).ToArray();
 		}
 		#endregion
 

@@ -12,9 +12,7 @@ using UsbVidPidLink;
 using UsbDescriptorLink;
 using Flashing;
 using fbMxQLtjmh5QMeSnXk;
-using Transports;
-using FlasherCore;
-using SerialLink;
+using SerialPortLink;
 
 namespace ZennoRix.Flashers
 {
@@ -178,7 +176,7 @@ namespace ZennoRix.Flashers
                 case 2:
                     commands = new FlasherCommandBuilder();
                     if (devMediaType == DevMediaType.UDP)
-                        io = new IpTransport((deviceDescr as IPDevDescr).Address);
+                        io = new FlasherXcpUdp((deviceDescr as IPDevDescr).Address);
                     else
                         io = new UsbVidPidTransport((deviceDescr as USBDevDescr).VID, (deviceDescr as USBDevDescr).PID, deviceDescr.SerialStr);
                     break;
@@ -221,7 +219,7 @@ namespace ZennoRix.Flashers
             deviceDescr = WaitForBootloader(a_device, devMediaType);
 
             supported = 0;
-            if (a_device.Type == DevTypes.ApplicationOnly || a_device.Type == DevTypes.Application)
+            if (a_device.Type == DevTypes.PLCMLPT || a_device.Type == DevTypes.PLCM4x)
                 supported = 1;
 
             if (supported != 1)

@@ -1,6 +1,7 @@
 using System;
 using ZennoRix.Devices;
 using ZennoRix.Flashers;
+using FlasherClient;
 
 namespace Flashing
 {
@@ -58,13 +59,13 @@ namespace Flashing
 
 			try
 			{
-				_Transport.WjKMIkhIYM();
+				_Transport.TryOpen();
 
 				result = Flasher_BootCommand();
 
 				if (result != FlashResult.FE_SUCCESS)
 				{
-					RaiseCompleted(result, (string)ResourceLookup.NQOfv2ZR9l(0));
+					RaiseCompleted(result, ResourceLookup.ResourceLookup.GetString(0));
 
 					success = false;
 				}
@@ -74,7 +75,7 @@ namespace Flashing
 
 					if (result != FlashResult.FE_SUCCESS)
 					{
-						RaiseCompleted(result, (string)ResourceLookup.NQOfv2ZR9l(84));
+						RaiseCompleted(result, ResourceLookup.ResourceLookup.GetString(84));
 
 						success = false;
 					}
@@ -107,7 +108,7 @@ namespace Flashing
 		// Обработка завершения (сброс транспорта)
 		private void OnProgramCompleted(IAsyncResult asyncResult)
 		{
-			_Transport.JXVMOlvbD0();
+			_Transport.Close();
 		}
 
 		// Подготовка устройства к записи
@@ -210,14 +211,14 @@ namespace Flashing
 
 			while (true)
 			{
-				_Transport.hCoM8YQVrh(packet);
+				_Transport.Write(packet);
 				readAttempts = 5;
 
 				do
 				{
 					timeout = _Dev.MediaType == DevMediaType.NAND && command == FlashCommand.Write ? 8000 : 2000;
 
-					answer = (byte[])_Transport.FxTMWPCVCC(timeout);
+					answer = (byte[])_Transport.ReadPacket(timeout);
 					received = answer == null ? 0 : answer.Length;
 
 					if (received > 0)

@@ -5,7 +5,7 @@ using ZennoRix.Flashers;
 
 namespace FtdiDriver
 {
-	internal class FtdiDevice : Pd8cK1kqgKCBhlQBPI.TransportBase
+	internal class FtdiDevice
 	{
 		private DeviceHandle device_handle;
 		private string[] serials;
@@ -304,7 +304,7 @@ namespace FtdiDriver
 
 		internal static string GetString(int id)
 		{
-			return (string)ResourceLookup.ResourceLookup.NQOfv2ZR9l(id);
+			return ResourceLookup.ResourceLookup.GetString(id);
 		}
 
 		private struct DeviceHandle

@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using IaiG6L4RE2FAch86NI;
 using ZennoRix.Tools;
 using ZennoRix.Devices;
 using ZennoRix.Flashers;
-using cb7QEuMmDGS5Ie7Tvf;
-using yIJVyJbQXUHefhfT4w;
 
 namespace FlasherCommands
 {
@@ -27,22 +24,22 @@ namespace FlasherCommands
 			return packet;
 		}
 
-		public byte[] GetStartCommand(DevDescr device)
+		public override byte[] BuildStartPacket(DevDescr device)
 		{
 			return BuildCommandPacket(FlashCommand.Start);
 		}
 
-		public byte[] GetWritePrepareCommand(DevDescr device)
+		public override byte[] BuildWritePreparePacket(DevDescr device)
 		{
 			return BuildCommandPacket(FlashCommand.WritePrepare);
 		}
 
-		public byte[] GetVersionCommand(DevDescr device)
+		public byte[] BuildVersionPacket(DevDescr device)
 		{
 			return BuildCommandPacket(FlashCommand.Version);
 		}
 
-		public byte[] BuildWriteCommand(DevDescr device, byte[] data, uint address, int length, bool isLast)
+		public override byte[] BuildDataPacket(DevDescr device, byte[] data, uint address, int length, bool isLast)
 		{
 			int headerSize = 12;
 
@@ -60,7 +57,7 @@ namespace FlasherCommands
 			return packet;
 		}
 
-		public Object ParseResponse(DevDescr device, FlashCommand command, byte[] response)
+		public override Object ParseResponse(DevDescr device, FlashCommand command, byte[] response)
 		{
 			FlashResult result;
 			ResultWrite resultWrite;

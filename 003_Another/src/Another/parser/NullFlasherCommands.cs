@@ -1,10 +1,7 @@
 using System;
-using IaiG6L4RE2FAch86NI;
 using ZennoRix.Tools;
 using ZennoRix.Devices;
 using ZennoRix.Flashers;
-using cb7QEuMmDGS5Ie7Tvf;
-using yIJVyJbQXUHefhfT4w;
 
 namespace StubCommands
 {
@@ -14,27 +11,27 @@ namespace StubCommands
 		{
 		}
 
-		public byte[] GetStartCommand(DevDescr device)
+		public override byte[] BuildStartPacket(DevDescr device)
 		{
 			return null;
 		}
 
-		public byte[] GetWritePrepareCommand(DevDescr device)
+		public override byte[] BuildWritePreparePacket(DevDescr device)
 		{
 			return null;
 		}
 
-		public byte[] GetVersionCommand(DevDescr device)
+		public byte[] BuildVersionPacket(DevDescr device)
 		{
 			return null;
 		}
 
-		public byte[] BuildWriteCommand(DevDescr device, byte[] data, uint address, int length, bool isLast)
+		public override byte[] BuildDataPacket(DevDescr device, byte[] data, uint address, int length, bool isLast)
 		{
 			return null;
 		}
 
-		public Object ParseResponse(DevDescr device, FlashCommand command, byte[] response)
+		public override Object ParseResponse(DevDescr device, FlashCommand command, byte[] response)
 		{
 			return null;
 		}

@@ -27,26 +27,26 @@ namespace UsbDescriptorLink
 			protocol = new PacketChecker(descr);
 		}
 
-		public bool TryOpen()
+		public override bool TryOpen()
 		{
 			bool result = port.open(vid, pid, serial);
-			port.write_timeout = 300;
+			port.set_write_timeout(300);
 			return result;
 		}
 
-		public void Close()
+		public override void Close()
 		{
 			port.close();
 		}
 
-		public void Write(byte[] data)
+		public override void Write(byte[] data)
 		{
 			port.send(data);
 		}
 
-		public byte[] ReadPacket(int timeout)
+		public override byte[] ReadPacket(int timeout)
 		{
-			port.read_timeout = timeout;
+			port.set_read_timeout(timeout);
 			try
 			{
 				byte[] data = (byte[])port.read();

@@ -342,7 +342,7 @@ namespace FirmwareFlasher
 
         static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.ResourceLookup.NQOfv2ZR9l(id);
+            return ResourceLookup.ResourceLookup.GetString(id);
         }
     }
 }

@@ -21,19 +21,19 @@ namespace UsbVidPidLink
 			port = new CommUSB();
 		}
 
-		public bool TryOpen()
+		public override bool TryOpen()
 		{
 			bool result = port.open(vid, pid, serial);
-			port.write_timeout = 300;
+			port.set_write_timeout(300);
 			return result;
 		}
 
-		public void Close()
+		public override void Close()
 		{
 			port.close();
 		}
 
-		public void Write(byte[] data)
+		public override void Write(byte[] data)
 		{
 			try
 			{
@@ -45,9 +45,9 @@ namespace UsbVidPidLink
 			}
 		}
 
-		public byte[] ReadPacket(int timeout)
+		public override byte[] ReadPacket(int timeout)
 		{
-			port.read_timeout = timeout;
+			port.set_read_timeout(timeout);
 			try
 			{
 				byte[] data = (byte[])port.read();

@@ -5,6 +5,7 @@ using System.Text;
 using ZennoRix.Communication;
 using ZennoRix.Devices;
 using PacketHandling;
+using ZennoRix.Flashers;
 
 namespace SerialPortLink
 {
@@ -28,7 +29,7 @@ namespace SerialPortLink
 			protocol = new PacketChecker(descr);
 		}
 
-		public bool TryOpen()
+		public override bool TryOpen()
 		{
 			try
 			{
@@ -42,7 +43,7 @@ namespace SerialPortLink
 			return true;
 		}
 
-		public void Close2()
+		public override void Close()
 		{
 			port.Close();
 		}
@@ -51,7 +52,7 @@ namespace SerialPortLink
 		/// Передача данных в порт
 		/// </summary>
 		/// <param name="data">Массив данных</param>
-		public void Write2(byte[] data)
+		public override void Write(byte[] data)
 		{
 		  port.Write(data, 0, data.Length);
 		}
@@ -72,7 +73,7 @@ namespace SerialPortLink
 		/// <param name="timeout">тайм-аут ожидания первого байта, мс</param>
 		/// <returns>Массив данных</returns>
 		/// <exception cref="NoAnswerException">Тайм-аут обращения</exception>
-		public byte[] ReadPacket(int timeout)
+		public override byte[] ReadPacket(int timeout)
 		{
 			port.ReadTimeout = timeout;
 			int length1 = 1000;//заведомо больше размера посылки

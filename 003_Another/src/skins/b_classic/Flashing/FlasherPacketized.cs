@@ -45,11 +45,11 @@ namespace FlasherClient
             return result;
         }
 
-        public byte[] BuildStartPacket(DevDescr descr)
+        public override byte[] BuildStartPacket(DevDescr descr)
         {
             return CreateCommand(FlashCommand.Start, descr);
         }
-        public byte[] BuildWritePreparePacket(DevDescr descr)
+        public override byte[] BuildWritePreparePacket(DevDescr descr)
         {
             return CreateCommand(FlashCommand.WritePrepare, descr);
         }
@@ -58,7 +58,7 @@ namespace FlasherClient
             return CreateCommand(FlashCommand.Version, descr);
         }
 
-        public byte[] BuildDataPacket(DevDescr descr, byte[] data, UInt32 offset, int size, bool last)
+        public override byte[] BuildDataPacket(DevDescr descr, byte[] data, UInt32 offset, int size, bool last)
         {
             ushort crcOffset;
             byte[] result;
@@ -80,7 +80,7 @@ namespace FlasherClient
         }
 
 
-        public object ParseResponse(DevDescr descr, FlashCommand cmd, byte[] data)
+        public override object ParseResponse(DevDescr descr, FlashCommand cmd, byte[] data)
         {
             UInt32 serial;
             DevTypes type;

@@ -2,5 +2,8 @@ using System;
 
 namespace ZennoRix.Flashers
 {
-    public class EFTDIException : Exception {}
+    public class EFTDIException : Exception
+    {
+        public EFTDIException(string message) : base(message) {}
+    }
 }

@@ -53,12 +53,12 @@ namespace fbMxQLtjmh5QMeSnXk
             this.ip = ip;
         }
 
-        public bool   Open()                        { return ((CommUDP) udp).open(ip.ToString(), 5002); }
-        public void   Close()                       { ((CommUDP) udp).close(); }
-        public void   Send(byte[] b)                { ((CommUDP) udp).send(b); }
-        public byte[] Receive(int timeout)          {
+        public override bool TryOpen()                      { return ((CommUDP) udp).open(ip.ToString(), 5002); }
+        public override void Close()                      { ((CommUDP) udp).close(); }
+        public override void Write(byte[] b)               { ((CommUDP) udp).send(b); }
+        public override byte[] ReadPacket(int timeout)         {
             
-            ((CommUDP) udp).read_timeout = timeout;
+            ((CommUDP) udp).set_read_timeout(timeout);
             try {
                 byte[] tmp = (byte[]) ((CommUDP) udp).read();
                 if  (tmp != null) return tmp;

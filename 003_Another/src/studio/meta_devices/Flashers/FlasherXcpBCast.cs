@@ -21,14 +21,14 @@ namespace UdpDeviceLink
         }
 
 
-        public bool Open()                          { return true; }
-        public void Close()                         {              }
-        public void Send2(byte[] b)                 {
+        public override bool TryOpen()                        { return true; }
+        public override void Close()                        {              }
+        public override void Write(byte[] b)                {
             IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, 5002);
             ((UdpClient)udp).Send(b, b.Length, ep);
         }
         
-        public byte[] Receive2(int timeout)
+        public override byte[] ReadPacket(int timeout)
         {
             int slice = timeout;
             if (slice >= 150) slice = 150;
