@@ -21,7 +21,7 @@ namespace ZennoRix.Tests
 					IPEndPoint from = null;
 					byte[] packet = peer.Receive(ref from);
 					if (a_answer)
-						peer.Send(packet.Reverse().ToArray(), packet.Length, from);
+						peer.Send(Enumerable.Reverse(packet).ToArray(), packet.Length, from);
 				}
 				catch (ObjectDisposedException) { }
 				catch (SocketException) { }

@@ -31,7 +31,7 @@ namespace ZennoRix.PlasmaProc
                         HideControl(pressureLabel);
                         HideControl(speedLabel);
                         HideControl(inletTempNumeric);
-                        HideControl(jSmOggLSMI);
+                        HideControl(cuttingHeightInput);
                         HideControl(pitchLabel);
                         HideControl(altitudeNumeric);
                         HideControl(heatLabel);
@@ -46,7 +46,7 @@ namespace ZennoRix.PlasmaProc
                         HideControl(angleInput);
                         HideControl(nameLabel);
                         HideControl(exitNumeric);
-                        HideControl(tifOFfefdD);
+                        HideControl(infoLabel);
                     }
                     else
                     {
@@ -68,7 +68,7 @@ namespace ZennoRix.PlasmaProc
                         HideControl(pressureLabel);
                         HideControl(speedLabel);
                         HideControl(inletTempNumeric);
-                        ShowControl(jSmOggLSMI);
+                        ShowControl(cuttingHeightInput);
                         ShowControl(pitchLabel);
                         ShowControl(altitudeNumeric);
                         ShowControl(temperatureLabel);
@@ -83,7 +83,7 @@ namespace ZennoRix.PlasmaProc
                         ShowControl(angleInput);
                         ShowControl(nameLabel);
                         ShowControl(exitNumeric);
-                        ShowControl(tifOFfefdD);
+                        ShowControl(infoLabel);
                     }
                     break;
                 case ProcessType.Plasma:
@@ -94,14 +94,14 @@ namespace ZennoRix.PlasmaProc
                     ShowControl(heatLabel);
                     ShowControl(flowRateMax);
                     ShowControl(temperatureLabel);
-                    ShowControl(jSmOggLSMI);
+                    ShowControl(cuttingHeightInput);
                     ShowControl(pitchLabel);
                     ShowControl(inletNumeric);
                     ShowControl(machLabel);
                     ShowControl(angleInput);
                     ShowControl(nameLabel);
                     ShowControl(exitNumeric);
-                    ShowControl(tifOFfefdD);
+                    ShowControl(infoLabel);
                     ShowControl(densityNumeric);
                     ShowControl(gasLabel);
                     ShowControl(temperatureInput);
@@ -145,7 +145,7 @@ namespace ZennoRix.PlasmaProc
                 HideControl(lossLabel);
                 HideControl(altitudeNumeric);
                 HideControl(heatLabel);
-                HideControl(jSmOggLSMI);
+                HideControl(cuttingHeightInput);
                 HideControl(pitchLabel);
                 HideControl(countInput);
                 HideControl(countLabel);
@@ -156,7 +156,7 @@ namespace ZennoRix.PlasmaProc
                 HideControl(angleInput);
                 HideControl(nameLabel);
                 HideControl(exitNumeric);
-                HideControl(tifOFfefdD);
+                HideControl(infoLabel);
             }
             else
             {
@@ -172,7 +172,7 @@ namespace ZennoRix.PlasmaProc
                 ShowControl(heatLabel);
                 ShowControl(flowRateMax);
                 ShowControl(temperatureLabel);
-                ShowControl(jSmOggLSMI);
+                ShowControl(cuttingHeightInput);
                 ShowControl(pitchLabel);
                 ShowControl(durationValue);
                 ShowControl(offsetLabel);
@@ -185,7 +185,7 @@ namespace ZennoRix.PlasmaProc
                 ShowControl(angleInput);
                 ShowControl(nameLabel);
                 ShowControl(exitNumeric);
-                ShowControl(tifOFfefdD);
+                ShowControl(infoLabel);
             }
 
             OnSelectionChanged();
@@ -205,7 +205,7 @@ namespace ZennoRix.PlasmaProc
             ShowProcess(currentProcess);
             SetControlEnabled(actionButton, !(GetListSelectedItem(processList) == null));
             SetControlEnabled(deleteButton, !(GetListSelectedItem(processList) == null));
-            SetControlEnabled(EPCOX6meZW, !(GetListSelectedItem(processList) == null));
+            SetControlEnabled(saveButton, !(GetListSelectedItem(processList) == null));
             SetControlEnabled(removeButton, false);
             hasChanges = false;
         }

@@ -16,7 +16,7 @@ namespace ZennoRix.PlasmaProc
       PlasmaProcessDescr selected = processList.SelectedItem as PlasmaProcessDescr;
       foreach (PlasmaProcessDescr descr in descriptions)
       {
-        if (descr.Id != selected.Id)
+        if (descr.ID != selected.ID)
         {
           continue;
         }
@@ -47,7 +47,7 @@ namespace ZennoRix.PlasmaProc
       if (processList.SelectedItem != null)
       {
         selectedDescriptor = processList.SelectedItem as PlasmaProcessDescr;
-        pendingIndex = selectedDescriptor.Id;
+        pendingIndex = selectedDescriptor.ID;
       }
       else
       {

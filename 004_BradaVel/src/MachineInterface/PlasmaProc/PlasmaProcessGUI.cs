@@ -536,5 +536,64 @@ namespace ZennoRix.PlasmaProc
 		{
 			((PlasmaProcessDescr)descr).CuttingHeight = value;
 		}
+		internal static void SetGasFlow(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).CuttingVoltage = value;
+		}
+
+		internal static void SetPressure(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).SafetyVoltDiff = value;
+		}
+
+		internal static void SetCurrent(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).ArcOkDelayAfter = value;
+		}
+
+		internal static void SetDensity(object descr, int value)
+		{
+			((PlasmaProcessDescr)descr).THCSpeed = value;
+		}
+
+		internal static void SetTemperature(object descr, int value)
+		{
+			((PlasmaProcessDescr)descr).RegFeedMin = value;
+		}
+
+		internal static void SetEnabled(object descr, bool value)
+		{
+			((PlasmaProcessDescr)descr).HasExternalAxisZ = value;
+		}
+
+		internal static void SetDuration(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).PreheatTime = value;
+		}
+
+		internal static void SetCount(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).PreheatHeight = value;
+		}
+
+		internal static void SetAveragePressure(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).MovesHeight = value;
+		}
+
+		internal static void SetInletTemperature(object descr, double value)
+		{
+			((PlasmaProcessDescr)descr).VoltageDivider = value;
+		}
+
+		internal static int ConvertDecimalToInt(decimal value)
+		{
+			return Convert.ToInt32(value);
+		}
+
+		internal static bool ConvertBool(bool value)
+		{
+			return value;
+		}
 	}
 }

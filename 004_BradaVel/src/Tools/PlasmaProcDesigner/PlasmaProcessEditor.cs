@@ -178,7 +178,7 @@ namespace ZennoRix.PlasmaProc
          if (pd == null)
             return;
 
-         commentTextBox.Text = GetDescrName(pd);
+         commentTextBox.Text = (string)GetDescrName(pd);
 
          foreach (ProcessVariant v in typeBox.Items)
          {
@@ -196,7 +196,7 @@ namespace ZennoRix.PlasmaProc
          flowRateMax.Value = (decimal)GetPierceDelay(pd);
          altitudeNumeric.Value = (decimal)GetPierceHeight(pd);
          heightInput.Value = (decimal)GetJumpHeight(pd);
-         jSmOggLSMI.Value = (decimal)GetCuttingHeight(pd);
+         cuttingHeightInput.Value = (decimal)GetCuttingHeight(pd);
          gasFlowMin.Value = (decimal)GetCuttingVoltage(pd);
          pressureMin.Value = (decimal)GetSafetyVoltDiff(pd);
          currentInput.Value = (decimal)GetArcOkDelayAfter(pd);

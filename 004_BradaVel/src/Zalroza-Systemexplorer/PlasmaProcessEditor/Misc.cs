@@ -1,17 +1,19 @@
 using System;
 using System.Windows.Forms;
 
-using ZennoRix.Module;
 using ZennoRix.PlasmaProc;
-using ZennoRix.Combobox;
-using ZennoRix.RecipeEditor;
-using ZennoRix.StageEditor.Common;
-using ZennoRix.XmlLib;
-using ZennoRix.CrossValidation;
-using ZennoRix.NameValidation.CreateRecipeName;
 
 namespace ZennoRix.PlasmaProc
 {
+    public enum ProcessType : byte
+    {
+        Plasma = 0,
+        OxyFuel = 1,
+        All = 2
+    }
+
+    public delegate void FileHandler(string fileName);
+
     public class ProcessVariant
     {
         public ProcessType Type { get; set; }   // Process Type

@@ -28,7 +28,7 @@ namespace ZennoRix.PlasmaProc
 			this.machLabel = new System.Windows.Forms.Label();
 			this.altitudeNumeric = new System.Windows.Forms.NumericUpDown();
 			this.flowRateMax = new System.Windows.Forms.NumericUpDown();
-			this.parameterNumeric = new System.Windows.Forms.NumericUpDown();
+			this.cuttingHeightInput = new System.Windows.Forms.NumericUpDown();
 			this.temperatureLabel = new System.Windows.Forms.Label();
 			this.heatLabel = new System.Windows.Forms.Label();
 			this.pitchLabel = new System.Windows.Forms.Label();
@@ -73,7 +73,7 @@ namespace ZennoRix.PlasmaProc
 			((System.ComponentModel.ISupportInitialize)(this.durationValue)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.altitudeNumeric)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.flowRateMax)).BeginInit();
-			((System.ComponentModel.ISupportInitialize)(this.parameterNumeric)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cuttingHeightInput)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.pressureMin)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.heightInput)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.temperatureInput)).BeginInit();
@@ -238,28 +238,28 @@ namespace ZennoRix.PlasmaProc
             0,
             0});
 			// 
-			// parameterNumeric
+			// cuttingHeightInput
 			// 
-			resources.ApplyResources(this.parameterNumeric, GetObjectById(1610));
-			this.parameterNumeric.DecimalPlaces = 1;
-			this.parameterNumeric.Increment = new decimal(new int[] {
+			resources.ApplyResources(this.cuttingHeightInput, GetObjectById(1610));
+			this.cuttingHeightInput.DecimalPlaces = 1;
+			this.cuttingHeightInput.Increment = new decimal(new int[] {
             1,
             0,
             0,
             65536});
-			this.parameterNumeric.Maximum = new decimal(new int[] {
+			this.cuttingHeightInput.Maximum = new decimal(new int[] {
             10000,
             0,
             0,
             0});
-			this.parameterNumeric.Minimum = new decimal(new int[] {
+			this.cuttingHeightInput.Minimum = new decimal(new int[] {
             10000,
             0,
             0,
             -2147483648});
-			this.parameterNumeric.Name = GetObjectById(1610);
-			this.toolTip.SetToolTip(this.parameterNumeric, resources.GetString(GetObjectById(1636)));
-			this.parameterNumeric.Value = new decimal(new int[] {
+			this.cuttingHeightInput.Name = GetObjectById(1610);
+			this.toolTip.SetToolTip(this.cuttingHeightInput, resources.GetString(GetObjectById(1636)));
+			this.cuttingHeightInput.Value = new decimal(new int[] {
             32,
             0,
             0,
@@ -749,7 +749,7 @@ namespace ZennoRix.PlasmaProc
 			this.optionsGroupBox.Controls.Add(this.typeBox);
 			this.optionsGroupBox.Controls.Add(this.nameLabel);
 			this.optionsGroupBox.Controls.Add(this.pressureMin);
-			this.optionsGroupBox.Controls.Add(this.parameterNumeric);
+			this.optionsGroupBox.Controls.Add(this.cuttingHeightInput);
 			this.optionsGroupBox.Controls.Add(this.pitchLabel);
 			this.optionsGroupBox.Controls.Add(this.altitudeNumeric);
 			this.optionsGroupBox.Controls.Add(this.densityNumeric);
@@ -797,7 +797,7 @@ namespace ZennoRix.PlasmaProc
 			((System.ComponentModel.ISupportInitialize)(this.durationValue)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.altitudeNumeric)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.flowRateMax)).EndInit();
-			((System.ComponentModel.ISupportInitialize)(this.parameterNumeric)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cuttingHeightInput)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.pressureMin)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.heightInput)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.temperatureInput)).EndInit();

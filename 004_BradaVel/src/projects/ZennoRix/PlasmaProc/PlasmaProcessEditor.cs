@@ -39,6 +39,7 @@ namespace ZennoRix.PlasmaProc
         Button actionButton;
         Button clearButton;
         Button closeButton;
+        Button saveButton;
         ComboBox variantBox;
         Label variantLabel;
         TextBox nameTextBox;
@@ -52,7 +53,7 @@ namespace ZennoRix.PlasmaProc
         NumericUpDown temperatureInput;
         NumericUpDown densityNumeric;
         NumericUpDown flowRateMax;
-        NumericUpDown gasSpeedNumeric;
+        NumericUpDown cuttingHeightInput;
         NumericUpDown currentInput;
         Label temperatureLabel;
         Label densityLabel;
@@ -108,7 +109,6 @@ namespace ZennoRix.PlasmaProc
             processVariants = new List<ProcessVariant>();
             descriptions = new List<PlasmaProcessDescr>();
             pendingIndex = int.MinValue;
-            PrepareForm(this);
             toolComponent = new CustomComponentRM(callingAssembly, 
                         typeof(PlasmaProcessEditor).Assembly, 
                         typeof(PlasmaProcessEditor));
@@ -121,14 +121,14 @@ namespace ZennoRix.PlasmaProc
             processVariants.Add(new ProcessVariant(ProcessType.OxyFuel, resources.GetString("VAROXYFUEL")));
             processVariants.Add(new ProcessVariant(ProcessType.All, resources.GetString("VARALL")));
             variantBox.DataSource = processVariants;
-            variantBox.DisplayMember = "DEFPVV";
+            variantBox.DisplayMember = "TypeName";
             variantBox.SelectedIndex = variantBox.Items.Count - 1;
             variantBox.SelectionChangeCommitted += new EventHandler(RefreshProcessList);
             typeBox.Items.Clear();
             foreach (ProcessVariant pv in processVariants) {
                 typeBox.Items.Add(pv);
             }
-            typeBox.DisplayMember = "DEFPVV";
+            typeBox.DisplayMember = "TypeName";
             typeBox.Items.RemoveAt(typeBox.Items.Count - 1);
             SubscribeChangeHandlers();
         }
@@ -140,7 +140,7 @@ namespace ZennoRix.PlasmaProc
                 HandleProcessTypeChanged;
             densityMin.ValueChanged -= 
                 HandleProcessTypeChanged;
-            gasSpeedNumeric.ValueChanged -= 
+            cuttingHeightInput.ValueChanged -= 
                 HandleProcessTypeChanged;
             currentInput.ValueChanged -= 
                 HandleProcessTypeChanged;
@@ -231,7 +231,7 @@ namespace ZennoRix.PlasmaProc
                 FilterProcessesByName;
             pressureMin.ValueChanged += 
                 HandleProcessTypeChanged;
-            gasSpeedNumeric.ValueChanged += 
+            cuttingHeightInput.ValueChanged += 
                 HandleProcessTypeChanged;
             heightInput.ValueChanged += 
                 HandleProcessTypeChanged;

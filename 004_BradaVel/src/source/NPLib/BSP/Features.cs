@@ -1,5 +1,4 @@
 using System;
-using Tools;
 
 namespace ZennoRix.PlasmaProc
 {
