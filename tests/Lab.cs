@@ -38,6 +38,15 @@ namespace ZennoRix.Tests
 			return this;
 		}
 
+		/// <summary>
+		/// Stops the device started i-th, as if it were unplugged
+		/// </summary>
+		public void Stop(int i)
+		{
+			m_Processes[i].Kill();
+			m_Processes[i].WaitForExit();
+		}
+
 		public void Dispose()
 		{
 			foreach (Process p in m_Processes)

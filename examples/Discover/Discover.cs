@@ -30,7 +30,7 @@ namespace ZennoRix.Examples
 			foreach (DevDescr d in a_found)
 			{
 				IPDevDescr ip = d as IPDevDescr;
-				Console.WriteLine(a_where + ": " + d + ", serial " + d.SerialStr + (ip == null ? "" : ", at " + ip.Address + " mask " + ip.DevSubnetMask));
+				Console.WriteLine(a_where + ": " + d + ", serial " + d.SerialStr + (ip == null ? "" : ", at " + ip.Address + " mask " + ip.DevSubnetMask + (ip.DHCP ? " (DHCP)" : "")));
 			}
 		}
 	}

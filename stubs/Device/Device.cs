@@ -2,7 +2,8 @@
 // with what it computes from what it receives. It keeps what is flashed and writes it to image=FILE on Start.
 //   Device.exe FACE TYPE SERIAL VERSION BLVERSION [boot] [addr=127.0.0.2] [mask=255.0.0.0] [usb=PORT]
 //              [vid=0403] [pid=8961] [image=FILE] [flash=BYTES]
-// FACE: udp  - discovery on port 5001, boot-loader on port 5002, at addr (and broadcasts)
+// FACE: udp  - discovery and THCControl's packets on port 5001, boot-loader on port 5002, at addr (and broadcasts);
+//              it takes the address, mask or DHCP it is sent, and goes back to addr and mask on the broadcast reset
 //       usb  - the USB face that stubs/LibUsbDotNet reaches on loopback UDP port usb=PORT
 //       uart - stdin/stdout, behind a pty from socat (stubs/lab.sh)
 //       ftdi - the same, with the FTDI boot-loader's text dialogue (uuencoded lines and checksums)
@@ -77,16 +78,16 @@ namespace ZennoRix.Lab
 		}
 
 		#region UDP face
+		static IPAddress m_Addr;
+		static IPAddress m_Mask;
+		static bool m_Dhcp;
+		static Socket[] m_Uni = new Socket[2];
+
 		static void RunUdp()
 		{
-			IPAddress addr = IPAddress.Parse(Opt("addr", "127.0.0.2"));
-			foreach (int port in new int[] { 5001, 5002 })
-			{
-				Socket uni = Bind(addr, port);
-				Socket bcast = Bind(IPAddress.Any, port);
-				Serve(uni, uni, port, addr);
-				Serve(bcast, uni, port, addr);
-			}
+			Reset();
+			Serve(Bind(IPAddress.Any, 5001), 0);
+			Serve(Bind(IPAddress.Any, 5002), 1);
 			Ready();
 			Thread.Sleep(Timeout.Infinite);
 		}
@@ -99,38 +100,94 @@ namespace ZennoRix.Lab
 			return s;
 		}
 
-		// answers what rx receives through tx, which is bound to the device's own address
-		static void Serve(Socket rx, Socket tx, int port, IPAddress addr)
+		// the device's own address: answers go from there (ports 5001 and 5002); only addresses on lo can be taken
+		static void MoveTo(IPAddress a_addr)
+		{
+			Socket[] old = m_Uni;
+			m_Uni = new Socket[] { Bind(a_addr, 5001), Bind(a_addr, 5002) };
+			m_Addr = a_addr;
+			Serve(m_Uni[0], 0);
+			Serve(m_Uni[1], 1);
+			foreach (Socket s in old)
+			{
+				if (s != null)
+					s.Close();
+			}
+		}
+
+		static void Reset()
+		{
+			m_Dhcp = false;
+			m_Mask = IPAddress.Parse(Opt("mask", "255.0.0.0"));
+			MoveTo(IPAddress.Parse(Opt("addr", "127.0.0.2")));
+		}
+
+		// answers what rx receives (its own address or broadcasts) from the device's own address
+		static void Serve(Socket rx, int a_port)
 		{
 			new Thread(() =>
 			{
 				byte[] buf = new byte[4096];
-				while (true)
+				try
 				{
-					EndPoint from = new IPEndPoint(IPAddress.Any, 0);
-					int n = rx.ReceiveFrom(buf, ref from);
-					byte[] packet = buf.Take(n).ToArray();
-					byte[] answer;
-					lock (m_Image)
+					while (true)
 					{
-						answer = port == 5001 ? Discovery(packet, addr) : BootLoader(packet);
+						EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+						int n = rx.ReceiveFrom(buf, ref from);
+						byte[] packet = buf.Take(n).ToArray();
+						lock (m_Image)
+						{
+							byte[] answer = a_port == 0 ? Udp5001(packet) : BootLoader(packet);
+							if (answer != null)
+								m_Uni[a_port].SendTo(answer, from);
+						}
 					}
-					if (answer != null)
-						tx.SendTo(answer, from);
+				}
+				catch (ObjectDisposedException)
+				{
+				}
+				catch (SocketException)
+				{
+					// closed by MoveTo
 				}
 			}) { IsBackground = true }.Start();
 		}
 
-		// "5tW5": 16-byte header (address, DHCP word: 0 when DHCP, subnet mask, gateway), then the ID string
-		static byte[] Discovery(byte[] a_packet, IPAddress a_addr)
+		// discovery ("5tW5") and THCControl's packets: a tag, the serial, then the tag's words
+		static byte[] Udp5001(byte[] p)
 		{
-			if (Encoding.ASCII.GetString(a_packet) != "5tW5")
-				return null;
+			string tag = p.Length >= 4 ? Encoding.ASCII.GetString(p, 0, 4) : "";
+			bool mine = p.Length >= 8 && Convertor.ToUInt32(p, 4) == m_Serial;
+			byte[] word = new byte[4];
+			Convertor.UInt32ToArray(m_Serial, word, 0);
+			switch (tag)
+			{
+				case "5tW5": return p.Length == 4 ? Discovery() : null;
+				case "THC?": return m_Boot ? null : Encoding.ASCII.GetBytes("THC=").Concat(word).ToArray();
+				case "THCr": Reset(); break;
+				case "THCd": m_Dhcp |= mine; break;
+				case "THCb": m_Boot |= mine; break;
+				case "THCf": return mine ? p.Take(8).Concat(new byte[] { 0 }).ToArray() : null;   // refuses every code
+				case "THCi":
+					if (mine && p.Length >= 20)
+					{
+						m_Dhcp = false;
+						m_Mask = new IPAddress(p.Skip(12).Take(4).ToArray());
+						MoveTo(new IPAddress(p.Skip(8).Take(4).ToArray()));
+					}
+					break;
+			}
+			return null;
+		}
+
+		// 16-byte header (address, DHCP word: 0 when DHCP, subnet mask, gateway), then the ID string
+		static byte[] Discovery()
+		{
 			string id = m_Boot ? Name + " BOOTLOADER," + m_SerialStr + "," + m_BlVer.VerStr : Name + "," + m_SerialStr + "," + m_Ver.VerStr;
 			byte[] answer = new byte[16];
-			a_addr.GetAddressBytes().CopyTo(answer, 0);
-			Convertor.UInt32ToArray(1, answer, 4);
-			IPAddress.Parse(Opt("mask", "255.0.0.0")).GetAddressBytes().CopyTo(answer, 8);
+			m_Addr.GetAddressBytes().CopyTo(answer, 0);
+			Convertor.UInt32ToArray(m_Dhcp ? 0u : 1u, answer, 4);
+			m_Mask.GetAddressBytes().CopyTo(answer, 8);
 			return answer.Concat(Encoding.ASCII.GetBytes(id)).ToArray();
 		}
 		#endregion
