@@ -59,6 +59,7 @@ namespace ZennoRix.Tests
 				Select(config, "127.0.0.3");
 				Assert.False(Find<Button>(config, "butSelect").Enabled);
 				Assert.True(Find<Label>(config, "labWrongIP").Visible);
+				config.Close();
 			}
 		}
 
@@ -109,6 +110,7 @@ namespace ZennoRix.Tests
 				IPDevDescr reset = Discover("127.0.0.2");
 				Assert.False(reset.DHCP);
 				Assert.Equal(IPAddress.Parse("255.255.255.0"), reset.DevSubnetMask);
+				config.Close();
 			}
 		}
 
@@ -152,6 +154,7 @@ namespace ZennoRix.Tests
 				Assert.True(activate.Enabled);
 				Find<TextBox>(config, "tbFeatureCode").Text = "";
 				Assert.False(activate.Enabled);
+				config.Close();
 			}
 		}
 

@@ -70,11 +70,17 @@ int FT_Read(uintptr_t handle, unsigned char *buf, uint32_t count, uint32_t *retu
 		fd_set set;
 		struct timeval tv = { read_timeout_ms / 1000, (read_timeout_ms % 1000) * 1000 };
 		ssize_t n;
-		FD_ZERO(&set);
-		FD_SET(fd, &set);
-		if (select(fd + 1, &set, NULL, NULL, &tv) <= 0)
+		int ready;
+		do { /* a signal (Mono's garbage collector sends some) goes on waiting for the time left in tv */
+			FD_ZERO(&set);
+			FD_SET(fd, &set);
+			ready = select(fd + 1, &set, NULL, NULL, &tv);
+		} while (ready < 0 && errno == EINTR);
+		if (ready <= 0)
 			break;
-		n = read(fd, buf + *returned, count - *returned);
+		do
+			n = read(fd, buf + *returned, count - *returned);
+		while (n < 0 && errno == EINTR);
 		if (n <= 0)
 			return FT_IO_ERROR;
 		*returned += (uint32_t)n;

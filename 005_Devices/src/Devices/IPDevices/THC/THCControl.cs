@@ -77,12 +77,12 @@ namespace ZennoRix.THC
             byte[] answer = udp.send_and_read(Packet("THC?"));
             if (answer.Length >= 4 && Encoding.ASCII.GetString(answer, 0, 4) == "THC=" && this.OnReceive != null)
               this.OnReceive(new THCData(answer.Skip(4).ToArray()));
-            Thread.Sleep(200);
           }
           catch (Exception)
           {
             // no answer this time
           }
+          Thread.Sleep(200);
         }
       });
       this.poller.IsBackground = true;
