@@ -63,10 +63,11 @@ namespace ZennoRix.Tests
 		[Fact]
 		public void Discovery_on_a_port_where_no_device_answers_finds_none()
 		{
-			using (new Lab().Start("uart GC1 00C0DE 4.5.6 3.0.0", Lab.Pty("uart1")))
+			// a device of the FTDI face, out of its boot-loader, answers none of these queries
+			using (new Lab().Start("ftdi PLCM4x PLCM4X77 1.0.0 1.0.0", Lab.Pty("uart2")))
 			{
-				Assert.Null(DiscoveryUART.Search(DevFamily.Any, Lab.Pty("none")));
-				Assert.Null(DiscoveryPLC.Search(DevFamily.Any, Lab.Pty("none")));
+				Assert.Null(DiscoveryUART.Search(DevFamily.Any, Lab.Pty("uart2")));
+				Assert.Null(DiscoveryPLC.Search(DevFamily.Any, Lab.Pty("uart2")));
 			}
 		}
 
