@@ -73,7 +73,7 @@ namespace ZennoRix.Tests
 		}
 
 		[Fact]
-		public void The_editor_applies_an_edit_adds_and_deletes_a_process_and_saves_on_close()
+		public void The_editor_applies_an_edit_adds_and_deletes_a_process_saves_on_close_and_keeps_the_selected_one()
 		{
 			string file = TempFile();
 			XMLOperations.Instance.WriteXml(file, TwoProcesses());
@@ -96,8 +96,11 @@ namespace ZennoRix.Tests
 			Click(list, "Oxy 20mm");
 			Find<Button>(editor, "deleteButton").PerformClick();
 			Assert.Equal(2, list.Items.Count);
+			Click(list, "Steel 12mm");
+			Find<Button>(editor, "actionButton").PerformClick();
 
 			editor.Close();
+			Assert.Equal("Steel 12mm", editor.SelectedDescriptor.Name);
 			List<PlasmaProcessDescr> saved = XMLOperations.Instance.ReadXml(file);
 			File.Delete(file);
 			Assert.Equal(new[] { "Steel 12mm", "Steel 12mm (copy)" }, saved.Select(p => p.Name).OrderBy(n => n));
