@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
 using Xunit;
 using ZennoRix.Devices;
@@ -51,6 +52,11 @@ namespace ZennoRix.Tests
 			Assert.Equal(0, a.CompareTo(new DevDescr(DevTypes.PLCM4x, DevMediaType.UART, v, 5u, true)));
 			Assert.False(a.Equals(new DevDescr(DevTypes.PLCM4x, DevMediaType.USB, v, 5u, false)));
 			Assert.True(((DevDescr)a).Equals(new DevDescr(DevTypes.PLCM4x, DevMediaType.USB, v, 5u, false), true));
+
+			// another firmware version and a serial top byte: the same device, so the same hash
+			DevDescr b = new DevDescr(DevTypes.PLCM4x, DevMediaType.UART, new FlashVer("1.2.3"), 0x0C000005u, false);
+			Assert.True(b.Equals(a));
+			Assert.Single(new HashSet<DevDescr> { (DevDescr)a, b });
 		}
 
 		[Fact]

@@ -599,7 +599,7 @@ namespace ZennoRix.Devices
     }
     public override int GetHashCode()
     {
-      return FullDescription.GetHashCode();
+      return ((int)mType << 24 | (int)(mSerialNumber & 16777215u)) ^ (int)mMedia;
     }
     private static readonly System.Collections.Generic.Dictionary<int, string> mStrings = new System.Collections.Generic.Dictionary<int, string>
     {
