@@ -38,7 +38,7 @@ namespace ZennoRix.Tests
 		public void DiscoveryUART_and_DiscoveryPLC_find_devices_on_serial_ports()
 		{
 			using (new Lab().Start("uart PLD545_G4 00BEEF 1.2.3 3.0.0 boot", Lab.Pty("uart0"))
-				.Start("uart GC1 00C0DE 4.5.6 3.0.0", Lab.Pty("uart1")))
+				.Start("uart GC1 00C0DE 4.5.6 3.0.0", Lab.Pty("uart1")).Start("uart GC1 00C0DF 4.5.7 3.0.0 crlf", Lab.Pty("uart2")))
 			{
 				UARTDevDescr boot = DiscoveryUART.Search(DevFamily.Any, Lab.Pty("uart0"));
 				Assert.Equal(DevTypes.PLD545_G4, boot.Type);
@@ -52,6 +52,7 @@ namespace ZennoRix.Tests
 				Assert.False(app.BLMode);
 				Assert.Equal("4.5.6", app.VerStr);
 				Assert.Null(DiscoveryUART.Search(DevFamily.PLD, Lab.Pty("uart1")));
+				Assert.Equal("4.5.7", DiscoveryUART.Search(DevFamily.Gordeo, Lab.Pty("uart2")).VerStr);
 
 				UARTDevDescr plc = DiscoveryPLC.Search(DevFamily.Any, Lab.Pty("uart1"));
 				Assert.Equal(DevTypes.GC1, plc.Type);

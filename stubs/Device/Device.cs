@@ -1,11 +1,11 @@
 // Device stand-in: no ZennoRix device can be had here, so one process plays one device on one face and answers
 // with what it computes from what it receives. It keeps what is flashed and writes it to image=FILE on Start.
 //   Device.exe FACE TYPE SERIAL VERSION BLVERSION [boot] [addr=127.0.0.2] [mask=255.0.0.0] [usb=PORT]
-//              [vid=0403] [pid=8961] [image=FILE] [flash=BYTES]
+//              [vid=0403] [pid=8961] [image=FILE] [flash=BYTES] [crlf]
 // FACE: udp  - discovery and THCControl's packets on port 5001, boot-loader on port 5002, at addr (and broadcasts);
 //              it takes the address, mask or DHCP it is sent, and goes back to addr and mask on the broadcast reset
 //       usb  - the USB face that stubs/LibUsbDotNet reaches on loopback UDP port usb=PORT
-//       uart - stdin/stdout, behind a pty from socat (stubs/lab.sh)
+//       uart - stdin/stdout, behind a pty from socat (stubs/lab.sh); with crlf its text answers begin with a line break
 //       ftdi - the same, with the FTDI boot-loader's text dialogue (uuencoded lines and checksums)
 // TYPE is a DevTypes name, SERIAL hex (ftdi: the FTDI serial); BLVERSION's major number (2 or 3) is the boot-loader's protocol.
 using System;
@@ -261,13 +261,14 @@ namespace ZennoRix.Lab
 		{
 			string text = Encoding.ASCII.GetString(a_buf.ToArray());
 			string hw = (((uint)m_Type << 24) | (m_Serial & 0xFFFFFF)).ToString("X8");
+			string lead = m_Opt.ContainsKey("crlf") ? "\r\n" : "";
 			a_buf.Clear();
 			if (text == "*")
-				yield return Encoding.ASCII.GetBytes("X:" + hw + "\r\n");
+				yield return Encoding.ASCII.GetBytes(lead + "X:" + hw + "\r\n");
 			else if (text == "S\n")
-				yield return Encoding.ASCII.GetBytes("32.01.23.00:" + m_Ver.VerStr + "\r\n");
+				yield return Encoding.ASCII.GetBytes(lead + "32.01.23.00:" + m_Ver.VerStr + "\r\n");
 			else if (text == "$Q\r")
-				yield return Encoding.ASCII.GetBytes("DS" + hw + "\nDI" + m_Ver.VerStr + "\n");
+				yield return Encoding.ASCII.GetBytes(lead + "DS" + hw + "\nDI" + m_Ver.VerStr + "\n");
 		}
 
 		// boot-loader: protocol 3 packets, and DiscoveryUART's 8-byte query (protocol 3 header without CRC)

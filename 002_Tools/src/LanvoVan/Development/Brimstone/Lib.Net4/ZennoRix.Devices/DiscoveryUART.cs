@@ -172,7 +172,7 @@ namespace ZennoRix.Devices
             if (i == -1)
                 return result_data;
             start = reply.IndexOf(":", i + 8);
-            end = GetEndLinePosition(reply, 0);
+            end = GetEndLinePosition(reply, start + 1) + start + 1;
             if ((start == -1) || (end == -1))
                 return result_data;
             result_data = reply.Substring(start + 1, end - (start + 1));
