@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -98,6 +99,34 @@ namespace ZennoRix.Tests
 				Assert.False(outcome.Success);
 				Assert.Equal(device, outcome.Device);
 				Assert.Contains("ERR_NOT_FIT", outcome.Message);
+			}
+		}
+
+		[DllImport("libc")]
+		private static extern long readlink(string a_path, byte[] a_buf, long a_size);
+
+		// how many of this process's open files are the file that a_link points at
+		private static int OpenFiles(string a_link)
+		{
+			byte[] target = new byte[256], fd = new byte[256];
+			long n = readlink(a_link, target, target.Length);
+			return Directory.GetFiles("/proc/self/fd").Count(f => readlink(f, fd, fd.Length) == n && fd.Take((int)n).SequenceEqual(target.Take((int)n)));
+		}
+
+		[Fact]
+		public void FTDI_flashing_reports_a_rejected_block_and_leaves_no_handle_open_when_the_device_is_silent()
+		{
+			Environment.SetEnvironmentVariable("ZENNORIX_FTDI_PORT", Lab.Pty("ftdi"));
+			Environment.SetEnvironmentVariable("ZENNORIX_FTDI_SERIAL", "PLCM4X77");
+			using (new Lab().Start("ftdi PLCM4x PLCM4X77 1.0.0 1.0.0 boot flash=1500", Lab.Pty("ftdi")))
+			{
+				Assert.False(Flash(new FlasherFactory().CreateFlasher(Find("ftdi")), Image()).Success);
+			}
+			// a device that does not answer the boot-loader query
+			using (new Lab().Start("uart GC1 00C0DE 4.5.6 3.0.0", Lab.Pty("ftdi")))
+			{
+				Assert.ThrowsAny<Exception>(() => new FlasherFactory().CreateFlasher(Find("ftdi")));
+				Assert.Equal(0, OpenFiles(Lab.Pty("ftdi")));
 			}
 		}
 

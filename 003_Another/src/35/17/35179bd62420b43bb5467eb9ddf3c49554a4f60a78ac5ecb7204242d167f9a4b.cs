@@ -280,14 +280,20 @@ namespace FtdiDriver
 			s = "";
 			if (!IsOpen())
 				OpenByDescription();
-			WriteText(GetString(984));
-			Thread.Sleep(100);
+			try
+			{
+				WriteText(GetString(984));
+				Thread.Sleep(100);
 
-			PurgeBuffers();
-			WriteText(GetString(812));
+				PurgeBuffers();
+				WriteText(GetString(812));
 
-			s = ReadLine();
-			CloseDevice();
+				s = ReadLine();
+			}
+			finally
+			{
+				CloseDevice();
+			}
 			if (!s.StartsWith(GetString(1812)))
 				return false;
 			return true;

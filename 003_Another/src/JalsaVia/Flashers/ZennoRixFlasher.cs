@@ -65,10 +65,10 @@ namespace FirmwareFlasher
 
                 if (onCompleted != null)
                 {
-                    onCompleted(dev, true, null);
+                    onCompleted(dev, bootMode && success, null);
                 }
 
-                return true;
+                return bootMode && success;
             }
             catch (FlasherException h7)
             {
