@@ -43,6 +43,7 @@ namespace ZennoRix.Tests
 			Assert.Equal(9, read[1].PreheatHeight);
 			Assert.True(read[1].HasExternalAxisZ);
 			Assert.NotEqual(read[0].ID, read[1].ID);
+			Assert.ThrowsAny<IOException>(() => XMLOperations.Instance.WriteXml(Path.Combine(file, "technology.xml"), TwoProcesses()));
 		}
 
 		[Fact]

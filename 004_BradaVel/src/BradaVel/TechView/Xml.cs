@@ -63,6 +63,7 @@ namespace ZennoRix.PlasmaProc
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
