@@ -158,8 +158,8 @@ namespace ZennoRix.Communication
                 string tmp = serial_str + '\0';
                 IntPtr p_serial = System.Runtime.InteropServices.Marshal.AllocHGlobal(tmp.Length + 1);
                 Encoding encoding = Encoding.ASCII;
-                Byte[] string_in_bytse = encoding.GetBytes(tmp);
-                System.Runtime.InteropServices.Marshal.Copy(string_in_bytse, 0, p_serial, string_in_bytse.Length);
+                Byte[] string_in_bytes = encoding.GetBytes(tmp);
+                System.Runtime.InteropServices.Marshal.Copy(string_in_bytes, 0, p_serial, string_in_bytes.Length);
 
                 UInt32 handle = 0;
                 FT_STATUS status;

@@ -145,7 +145,7 @@ namespace ZennoRix.Communication
 					socket.Bind(new IPEndPoint(ipa, 0));
 
 					socket.EnableBroadcast = true;
-					socket.SendTo(packet, new IPEndPoint(IPAddress.Broadcast, (int)a_port));
+					socket.SendTo(packet, new IPEndPoint(IPAddress.Broadcast, a_port));
 				}
 			}
 		}
@@ -212,8 +212,7 @@ namespace ZennoRix.Communication
 		public byte[] send_and_read(byte[] a_packet)
 		{
 			send(a_packet);
-			byte[] answer =  read();
-			return answer;
+			return read();
 		}
 
 		//internal variables

@@ -17,22 +17,21 @@ namespace ZennoRix.Communication {
 		}
 
 		public static UsbRegDeviceList search(ushort a_vid, ushort a_pid) {
-			UsbRegDeviceList allDevices = UsbDevice.AllDevices;
-			return allDevices.FindAll(new UsbDeviceFinder((int) a_vid, (int) a_pid));
+			return UsbDevice.AllDevices.FindAll(new UsbDeviceFinder(a_vid, a_pid));
 		}
 
 		public bool open(ushort a_vid, ushort a_pid, string a_serial) {
 			IUsbDevice iUsbDevice = null;
-			bool flag;
+			bool opened;
 
 			close();
 			try {
-				this.device = UsbDevice.OpenUsbDevice(new UsbDeviceFinder((int) a_vid, (int) a_pid, a_serial)) as UsbDevice;
+				this.device = UsbDevice.OpenUsbDevice(new UsbDeviceFinder(a_vid, a_pid, a_serial)) as UsbDevice;
 				if (this.device == null) {
-					flag = false;
+					opened = false;
 				} else {
 					iUsbDevice = this.device as IUsbDevice;
-					if (!ReferenceEquals(iUsbDevice, null)) {
+					if (iUsbDevice != null) {
 						iUsbDevice.SetConfiguration(1);
 						iUsbDevice.ClaimInterface(0);
 					}
@@ -40,14 +39,14 @@ namespace ZennoRix.Communication {
 					this.reader = this.device.OpenEndpointReader(ReadEndpointID.Ep02);
 					this.writer = this.device.OpenEndpointWriter(WriteEndpointID.Ep02);
 					this.isConnected = true;
-					flag = true;
+					opened = true;
 				}
 			} catch (Exception) {
 				close();
-				flag = false;
+				opened = false;
 			}
 
-			return flag;
+			return opened;
 		}
 
 		public void close() {
@@ -55,7 +54,7 @@ namespace ZennoRix.Communication {
 				if (this.device.IsOpen) {
 					IUsbDevice iUsbDevice = this.device as IUsbDevice;
 
-					if (!ReferenceEquals(iUsbDevice, null)) {
+					if (iUsbDevice != null) {
 						iUsbDevice.ReleaseInterface(0);
 					}
 
@@ -83,7 +82,7 @@ namespace ZennoRix.Communication {
 		}
 
 		public void send(byte[] a_packet) {
-			byte[] array;
+			byte[] packet;
 			ErrorCode err = ErrorCode.Success;
 			int tries;
 			int transferred;
@@ -94,13 +93,13 @@ namespace ZennoRix.Communication {
 				}
 
 				if (this.packetChecker != null) {
-					array = this.packetChecker.prepare(a_packet);
+					packet = this.packetChecker.prepare(a_packet);
 				} else {
-					array = a_packet;
+					packet = a_packet;
 				}
 
 				for (tries = 0; tries < 3; tries++) {
-					err = this.writer.Write(array, this.writeTimeout, out transferred);
+					err = this.writer.Write(packet, this.writeTimeout, out transferred);
 					if (err == ErrorCode.Success) {
 						break;
 					}
@@ -116,30 +115,30 @@ namespace ZennoRix.Communication {
 		}
 
 		public byte[] read() {
-			byte[] array;
-			int num;
+			byte[] answer;
+			int received;
 			ErrorCode errorCode;
 
 			if (this.device == null || !this.device.IsOpen) {
 				return null;
 			}
 
-			array = new byte[1000];
-			errorCode = this.reader.Read(array, this.readTimeout, out num);
-			if (errorCode != ErrorCode.Success || num <= 0) {
+			answer = new byte[1000];
+			errorCode = this.reader.Read(answer, this.readTimeout, out received);
+			if (errorCode != ErrorCode.Success || received <= 0) {
 				throw new CommTimeoutException();
 			}
 
-			Array.Resize(ref array, num);
+			Array.Resize(ref answer, received);
 			if (this.packetChecker != null) {
-				array = this.packetChecker.parse(array);
+				answer = this.packetChecker.parse(answer);
 			}
 
-			if (array == null) {
+			if (answer == null) {
 				throw new CommInvalidAnswerException();
 			}
 
-			return array;
+			return answer;
 		}
 
 		public void flush() {
