@@ -20,8 +20,7 @@ namespace ZennoRix.Devices
         /// </summary>
         public uint FlashVersion
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mFlashVersion; }
+            get { return mFlashVersion; }
         }
 
         /// <summary>
@@ -31,10 +30,8 @@ get { return mFlashVersion; }
         /// </summary>
         public override bool BLMode
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mBootloader; }
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-set { mBootloader = value; }
+            get { return mBootloader; }
+            set { mBootloader = value; }
         }
     }
 }

@@ -29,8 +29,7 @@ namespace ZennoRix.Devices
         /// </summary>
         public IPAddress Address
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mDevAddress; }
+            get { return mDevAddress; }
         }
 
         /// <summary>
@@ -38,8 +37,7 @@ get { return mDevAddress; }
         /// </summary>
         public IPAddress DevSubnetMask
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mSubnetMask; }
+            get { return mSubnetMask; }
         }
 
         /// <summary>
@@ -47,8 +45,7 @@ get { return mSubnetMask; }
         /// </summary>
         public IPAddress Interface
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mIntAddress; }
+            get { return mIntAddress; }
         }
 
         /// <summary>
@@ -56,16 +53,14 @@ get { return mIntAddress; }
         /// </summary>
         public IPAddress InterfaceSubnetMask
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mIntSubnetMask; }
+            get { return mIntSubnetMask; }
         }
         /// <summary>
         /// Gets the DHCP flag, if device has IP set by DHCP
         /// </summary>
         public bool DHCP
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mDHCP; }
+            get { return mDHCP; }
         }
     }
 }

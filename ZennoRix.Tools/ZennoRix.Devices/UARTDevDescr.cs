@@ -18,8 +18,7 @@ namespace ZennoRix.Devices
         /// </summary>
         public string PortName
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mPortName; }
+            get { return mPortName; }
         }
     }
 }

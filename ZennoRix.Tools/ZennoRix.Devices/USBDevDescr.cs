@@ -23,16 +23,14 @@ namespace ZennoRix.Devices
         /// </summary>
         public UInt16 VID
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mVID; }
+            get { return mVID; }
         }
         /// <summary>
         /// Gets the product ID (PID)
         /// </summary>
         public UInt16 PID
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-get { return mPID; }
+            get { return mPID; }
         }
     }
 }
