@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ZennoRix.Tools;
-using ZennoRix.Devices;
 
 namespace ZennoRix.Devices
 {
@@ -107,7 +106,7 @@ namespace ZennoRix.Devices
       int vPos = 0;
       int vEnd = 0;
       mType = ParseDevType(aStr);
-      mVersion = (FlashVer)FlashVer.Find(aStr);
+      mVersion = FlashVer.Find(aStr);
       mBootloader = 0 <= aStr.IndexOf(GetStringResource(52));
       vPos = aStr.IndexOf('(');
       vEnd = aStr.IndexOf(')');
@@ -122,30 +121,26 @@ namespace ZennoRix.Devices
     }
     private void ParseString(string aStr)
     {
-      string[] vParts = default(string[]);
-      vParts = aStr.Split(new char[] {','});
+      string[] vParts = aStr.Split(new char[] {','});
       mType = ParseDevType(vParts[0]);
       mBootloader = 0 <= vParts[0].IndexOf(GetStringResource(52));
-      mVersion = (FlashVer)FlashVer.Find(vParts[2]);
+      mVersion = FlashVer.Find(vParts[2]);
       mSerialStr = (mType == DevTypes.PLCMLPT || mType == DevTypes.PLCM4x) ? vParts[3].Trim() : vParts[1].Trim();
       mSerialNumber = (mType == DevTypes.PLCMLPT || mType == DevTypes.PLCM4x) ? 0 : Convert.ToUInt32(mSerialStr, 16);
     }
     private void ParseBLString(string aStr)
     {
-      string[] vParts = default(string[]);
-      vParts = aStr.Split(new char[] {','});
-      mVersion = (FlashVer)FlashVer.Find(vParts[3]);
+      string[] vParts = aStr.Split(new char[] {','});
+      mVersion = FlashVer.Find(vParts[3]);
       mType = ParseDevType(vParts[1]);
       mMedia = ParseMediaType(vParts[2]);
-      mSerialStr = ((string)(vParts[4])).Trim();
+      mSerialStr = vParts[4].Trim();
       mSerialNumber = mMedia == DevMediaType.FTDI ? 0 : Convert.ToUInt32(mSerialStr, 16);
     }
     private DevMediaType ParseMediaType(string aStr)
     {
-      string vTest = default(string);
-      object T = ((object)(aStr.Trim()));
-      vTest = ((string)(T));
-      if ((T != null))
+      string vTest = aStr.Trim();
+      if ((vTest != null))
       {
         if ((vTest == GetStringResource(80)))
         {
@@ -541,13 +536,13 @@ namespace ZennoRix.Devices
       if (obj is DevDescr)
       {
         vOther = (DevDescr)obj;
-        if ((0 != (vOther.mSerialNumber & 4278190080u)) && (0 != (mSerialNumber & 4278190080u)))
+        if ((0 != (vOther.mSerialNumber & 0xFF000000u)) && (0 != (mSerialNumber & 0xFF000000u)))
         {
-          vMask = 4294967295u;
+          vMask = 0xFFFFFFFFu;
         }
         else
         {
-          vMask = 16777215u;
+          vMask = 0x00FFFFFFu;
         }
         if ((mType == vOther.mType))
         {
@@ -568,18 +563,17 @@ namespace ZennoRix.Devices
       if (obj is DevDescr)
       {
         vOther = (DevDescr)obj;
-        if ((0 != (vOther.mSerialNumber & 4278190080u)) && (0 != (mSerialNumber & 4278190080u)))
+        if ((0 != (vOther.mSerialNumber & 0xFF000000u)) && (0 != (mSerialNumber & 0xFF000000u)))
         {
-          vMask = 4294967295u;
+          vMask = 0xFFFFFFFFu;
         }
         else
         {
-          vMask = 16777215u;
+          vMask = 0x00FFFFFFu;
         }
         if ((mType == vOther.mType))
         {
-          bool z = (mSerialNumber & vMask) == (vOther.mSerialNumber & vMask);
-          vSame = z;
+          vSame = (mSerialNumber & vMask) == (vOther.mSerialNumber & vMask);
         }
         else
         {
@@ -599,7 +593,7 @@ namespace ZennoRix.Devices
     }
     public override int GetHashCode()
     {
-      return ((int)mType << 24 | (int)(mSerialNumber & 16777215u)) ^ (int)mMedia;
+      return ((int)mType << 24 | (int)(mSerialNumber & 0x00FFFFFFu)) ^ (int)mMedia;
     }
     private static readonly System.Collections.Generic.Dictionary<int, string> mStrings = new System.Collections.Generic.Dictionary<int, string>
     {

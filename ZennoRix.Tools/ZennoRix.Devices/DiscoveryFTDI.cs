@@ -6,8 +6,6 @@ namespace ZennoRix.Devices
 {
     public class DiscoveryFTDI
     {
-        private static UInt32 version;
-
         public static List<DevDescr> Search(string[] devices, UInt32 ver)
         {
             DevTypes t;
@@ -23,10 +21,9 @@ namespace ZennoRix.Devices
                     else
                         t = DevTypes.Unknown;
 
-                    version = ver;
                     FTDIDevDescr xd = new FTDIDevDescr(
                         t,
-                        new FlashVer(version),
+                        new FlashVer(ver),
                         d,
                         false
                         );

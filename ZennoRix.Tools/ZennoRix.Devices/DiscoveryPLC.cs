@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.IO.Ports;
 using ZennoRix.Tools;
-using System.Runtime.CompilerServices;
 
 namespace ZennoRix.Devices
 {
@@ -11,7 +9,6 @@ namespace ZennoRix.Devices
     {
         private static string[] lines;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static UARTDevDescr Search(DevFamily family, string a_port_name)
         {
             FlashVer fwv;
@@ -43,19 +40,18 @@ namespace ZennoRix.Devices
             if (state.HasFlag(DiscoveryFlags.FwVerFound))
                 fwv = GetFwVer(lines, ref state);
 
-            ver_bytes = (Byte[])BitConverter.GetBytes(ver);
+            ver_bytes = BitConverter.GetBytes(ver);
             DevTypes type = (DevTypes)(ver_bytes.Length == 4 ? ver_bytes[ver_bytes.Length - 1] : 0);
             return new UARTDevDescr(type, DevMediaType.UART, fwv, ver, false, a_port_name);
         }
 //=======================================================================================
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static DiscoveryFlags CheckLines(object oLines)
+        private static DiscoveryFlags CheckLines(string[] a_lines)
         {
             DiscoveryFlags state = 0;
 
             try
             {
-                var key = ((IEnumerable<string>)oLines).Where(x => !String.IsNullOrWhiteSpace(x)).ToArray();
+                var key = a_lines.Where(x => !String.IsNullOrWhiteSpace(x)).ToArray();
                 if (key == null || key.Length <= 0)
                     return state;
 
@@ -72,8 +68,7 @@ namespace ZennoRix.Devices
             return state;
         }
 //-----------------------------------------
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static DiscoveryFlags RequestVer(Object oPortName)
+        private static DiscoveryFlags RequestVer(string a_port_name)
         {
             DiscoveryFlags state;
             RequestError err;
@@ -82,7 +77,7 @@ namespace ZennoRix.Devices
             state = 0;
             err = RequestError.Ok;
 
-            response = SynchRequest((string)oPortName, 19200, 500, "$Q\r" , out err);
+            response = SynchRequest(a_port_name, 19200, 500, "$Q\r" , out err);
             if (err != RequestError.Ok)
                 return DiscoveryFlags.NoResponse;
 
@@ -93,8 +88,7 @@ namespace ZennoRix.Devices
             return state;
         }
 //-----------------------------------------
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool RequestPortInfo(object oPortName, out DiscoveryFlags state)
+        private static bool RequestPortInfo(string a_port_name, out DiscoveryFlags state)
         {
             SerialPort port = null;
             RequestError err = RequestError.Ok;
@@ -104,7 +98,7 @@ namespace ZennoRix.Devices
 
             try
             {
-                port = DiscoveryUART.OpenPort((string)oPortName, 19200, out err);
+                port = DiscoveryUART.OpenPort(a_port_name, 19200, out err);
                 if (err == RequestError.Busy)
                 {
                     state = state | DiscoveryFlags.PortBusy;
@@ -148,8 +142,7 @@ namespace ZennoRix.Devices
             return res;
         }
 //---------------------------------------
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static uint GetDevVer(object oKeyValue, ref DiscoveryFlags state)
+        private static uint GetDevVer(string[] a_lines, ref DiscoveryFlags state)
         {
             uint ver;
             byte[] v;
@@ -157,10 +150,9 @@ namespace ZennoRix.Devices
             ver = 0;
             v = new byte[0];
 
-            if (oKeyValue != null && ((string[])oKeyValue).Length > 0)
+            if (a_lines != null && a_lines.Length > 0)
             {
-                var key = (string[])oKeyValue;
-                string val = key.First(x => x.Contains("DS")).Substring("DS".Length).Replace("$", string.Empty);
+                string val = a_lines.First(x => x.Contains("DS")).Substring("DS".Length).Replace("$", string.Empty);
                 if (val != null && val.Length > 0)
                 {
                     v = DiscoveryUART.StringToByteArray(val);
@@ -177,16 +169,14 @@ namespace ZennoRix.Devices
             return ver;
         }
 //---------------------------------------
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static FlashVer GetFwVer(object oKeyValue, ref DiscoveryFlags state)
+        private static FlashVer GetFwVer(string[] a_lines, ref DiscoveryFlags state)
         {
             String fwVer;
 
             fwVer = string.Empty;
-            if (oKeyValue != null && ((string[])oKeyValue).Length > 0)
+            if (a_lines != null && a_lines.Length > 0)
             {
-                var key = (string[])oKeyValue;
-                fwVer = key.First(x => x.Contains("DI")).Substring("DI".Length).Replace("$", string.Empty);
+                fwVer = a_lines.First(x => x.Contains("DI")).Substring("DI".Length).Replace("$", string.Empty);
                 if (fwVer != null && fwVer.Length > 0)
                 {
                     state = DiscoveryFlags.VerRead | DiscoveryFlags.FwVerFound;

@@ -92,17 +92,17 @@ namespace ZennoRix.Devices
         #endregion
 
         #region Dev type request
-        private static byte[] DevTypeRequest(byte[] a_dev_types, object a_port_name, out RequestError err)
+        private static byte[] DevTypeRequest(byte[] a_dev_types, string a_port_name, out RequestError err)
         {
             SerialPort port;
             int i;
-            byte[] dev_type;
+            byte[] answer;
             byte[] request;
 
-            dev_type = new byte[0];
-            port = OpenPort((string)a_port_name, boundrate_v1, out err);
+            answer = new byte[0];
+            port = OpenPort(a_port_name, boundrate_v1, out err);
             if (err == RequestError.Busy)
-                return dev_type;
+                return answer;
             for (i = 0; i < a_dev_types.Length; i++)
             {
                 if (a_dev_types[i] != 12)
@@ -117,18 +117,18 @@ namespace ZennoRix.Devices
                 if (err != RequestError.Ok)
                 {
                     ClosePort(port);
-                    return dev_type;
+                    return answer;
                 }
             }
             Thread.Sleep(150);
-            dev_type = ReadBytesFromPort(port, read_timeout, out err);
+            answer = ReadBytesFromPort(port, read_timeout, out err);
             ClosePort(port);
-            return dev_type;
+            return answer;
         }
         #endregion
 
         #region Hardware multiplier request
-        private static byte[] DevHwMultRequest(object a_port_name, out bool enabled)
+        private static byte[] DevHwMultRequest(string a_port_name, out bool enabled)
         {
             byte[] result_data;
             RequestError err;
@@ -139,8 +139,8 @@ namespace ZennoRix.Devices
             enabled = false;
             result_data = new byte[0];
             err = RequestError.Ok;
-            SynchRequest((string)a_port_name, boundrate_v2, read_timeout, ":?713700000035\n", out err);
-            reply = SynchRequest((string)a_port_name, boundrate_v2, read_timeout, "*", out err);
+            SynchRequest(a_port_name, boundrate_v2, read_timeout, ":?713700000035\n", out err);
+            reply = SynchRequest(a_port_name, boundrate_v2, read_timeout, "*", out err);
             if ((err != RequestError.Ok) || (reply == ""))
                 return result_data;
             i = reply.IndexOf("X");
@@ -156,7 +156,7 @@ namespace ZennoRix.Devices
         #endregion
 
         #region Pcv request
-        private static string DevProgVerRequest(object a_port_name, out bool enabled)
+        private static string DevProgVerRequest(string a_port_name, out bool enabled)
         {
             string result_data = "";
             RequestError err;
@@ -165,7 +165,7 @@ namespace ZennoRix.Devices
 
             enabled = false;
             err = RequestError.Ok;
-            reply = SynchRequest((string)a_port_name, boundrate_v2, read_timeout, (string)"S\n", out err);
+            reply = SynchRequest(a_port_name, boundrate_v2, read_timeout, "S\n", out err);
             if ((reply.Length <= 0) || (err != RequestError.Ok))
                 return result_data;
             i = reply.IndexOf("32.01.23.");
@@ -408,11 +408,11 @@ namespace ZennoRix.Devices
         /// <summary>
         /// Searches the end of line in device response data
         /// </summary>
-        static int GetEndLinePosition(object data, int search_offset)
+        static int GetEndLinePosition(string data, int search_offset)
         {
             int p1, p2;
-            p1 = ((string)data).IndexOf('\n', search_offset);
-            p2 = ((string)data).IndexOf('\r', search_offset);
+            p1 = data.IndexOf('\n', search_offset);
+            p2 = data.IndexOf('\r', search_offset);
             if (p1 == -1)
                 return (p2 - search_offset);
             if (p2 == -1)

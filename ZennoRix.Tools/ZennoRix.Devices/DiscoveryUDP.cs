@@ -18,8 +18,7 @@ namespace ZennoRix.Devices
         /// Search for on-line FP4 devices
         /// </summary>
         /// <returns>List of all devices</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-public static List<DevDescr> Search()
+        public static List<DevDescr> Search()
         {
             return Search(DevFamily.Any);
         }
@@ -29,8 +28,7 @@ public static List<DevDescr> Search()
         /// </summary>
         /// <param name="a_family">device familying</param>
         /// <returns>List of online devices</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-public static List<DevDescr> Search(DevFamily a_family)
+        public static List<DevDescr> Search(DevFamily a_family)
         {
             // this is "5tW5"
             byte[] request = new byte[] { 0x35, 0x74, 0x57, 0x35 };
@@ -90,8 +88,8 @@ public static List<DevDescr> Search(DevFamily a_family)
 
                             int offset = success ? 16 : 0;
                             string name = Encoding.ASCII.GetString(buf, offset, incBytes - offset);
-                            uint dhcp = (uint)(success ? Convertor.ToUInt32(buf, 4) : 0);
-                            uint subnet = (uint)(success ? Convertor.ToUInt32(buf, 8) : 0);
+                            uint dhcp = success ? Convertor.ToUInt32(buf, 4) : 0;
+                            uint subnet = success ? Convertor.ToUInt32(buf, 8) : 0;
 
                             descr = new IPDevDescr(
                                 name,
@@ -125,10 +123,9 @@ public static List<DevDescr> Search(DevFamily a_family)
         /// <summary>
         /// Finds the subnet mask which corresponds to the specific host address
         /// </summary>
-        /// <param name="o">host address</param>
+        /// <param name="address">host address</param>
         /// <returns>subnet mask of the interface with this address</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-private static IPAddress GetInterfaceSubnetMask(object o)
+        private static IPAddress GetInterfaceSubnetMask(IPAddress address)
         {
             NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
             foreach (NetworkInterface device in nics)
@@ -139,13 +136,13 @@ private static IPAddress GetInterfaceSubnetMask(object o)
                     {
                         continue;
                     }
-                    if (o.Equals(unicastAddr.Address))
+                    if (address.Equals(unicastAddr.Address))
                     {
                         return unicastAddr.IPv4Mask;
                     }
                 }
             }
-            throw new ArgumentException(string.Format("IP not found {0}", o));
+            throw new ArgumentException(string.Format("IP not found {0}", address));
         }
     }
 }

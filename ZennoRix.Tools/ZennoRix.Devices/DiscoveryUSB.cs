@@ -18,15 +18,13 @@ namespace ZennoRix.Devices
         /// <param name="a_pid">Product ID</param>
         /// <param name="aFamily">device family</param>
         /// <returns>List of devices</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-public static List<DevDescr> Search(UInt16 a_vid, UInt16 a_pid, DevFamily aFamily)
+        public static List<DevDescr> Search(UInt16 a_vid, UInt16 a_pid, DevFamily aFamily)
         {
             UsbRegDeviceList devices = UsbDevice.AllDevices;
             UsbRegDeviceList deviceDescrs = devices.FindAll(new UsbDeviceFinder(a_vid, a_pid));
 
             List<DevDescr> ret = new List<DevDescr>();
             // read all descriptions
-            int i = 0;
             foreach (UsbRegistry ur in deviceDescrs)
             {
                 try
@@ -35,7 +33,6 @@ public static List<DevDescr> Search(UInt16 a_vid, UInt16 a_pid, DevFamily aFamil
                     if (descr.Family == aFamily || aFamily == DevFamily.Any)
                     {
                         ret.Add(descr);
-                        i++;
                     };
                 }
                 catch
