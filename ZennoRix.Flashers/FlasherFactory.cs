@@ -11,7 +11,7 @@ using UdpDeviceLink;
 using UsbVidPidLink;
 using UsbDescriptorLink;
 using Flashing;
-using fbMxQLtjmh5QMeSnXk;
+using XcpUdpLink;
 using SerialPortLink;
 
 namespace ZennoRix.Flashers
@@ -22,13 +22,13 @@ namespace ZennoRix.Flashers
         /// <summary>
         /// Device description for flasher created by UDP
         /// </summary>
-        /// <param name="o">Device description for flasher</param>
+        /// <param name="a_device">Device description for flasher</param>
         /// <returns>Device description for FlasherUDP factory</returns>
-        private DevDescr GetDeviceDescr(DevDescr o)
+        private DevDescr GetDeviceDescr(DevDescr a_device)
         {
             foreach (DevDescr device in DiscoveryUDP.Search())
             {
-                if (device.Equals(o))
+                if (device.Equals(a_device))
                     return device;
             }
             return null;
@@ -36,17 +36,17 @@ namespace ZennoRix.Flashers
         /// <summary>
         /// Device description for flashers created by USB HID
         /// </summary>
-        /// <param name="o">Device description for flasher</param>
+        /// <param name="a_device">Device description for flasher</param>
         /// <returns>Device description for USB factory</returns>
-        private DevDescr GetDeviceDescr(USBDevDescr o)
+        private DevDescr GetDeviceDescr(USBDevDescr a_device)
         {
-            if (o == null)
+            if (a_device == null)
                 return null;
 
-            var devices = DiscoveryUSB.Search(o.VID, o.PID, o.Family);
+            var devices = DiscoveryUSB.Search(a_device.VID, a_device.PID, a_device.Family);
             foreach (DevDescr device in devices)
             {
-                if (device.Equals(o))
+                if (device.Equals(a_device))
                     return device;
             }
 
@@ -55,30 +55,29 @@ namespace ZennoRix.Flashers
         /// <summary>
 		/// Device description for flashers created by USB com-port
 		/// </summary>
-		/// <param name="o">Device description for flasher</param>
+		/// <param name="device">Device description for flasher</param>
 		/// <returns>Device description for com-port factory</returns>
-		private static DevDescr GetUartDeviceDescr(object o)
+		private static DevDescr GetUartDeviceDescr(UARTDevDescr device)
         {
-            var device = (UARTDevDescr)o;
             if (device.Family == DevFamily.Net)
-                return DiscoveryUSB.Search(0x0403, 0x8961, device.Family).SingleOrDefault(t10 => t10.Equals(device, true));
-            return (DevDescr)DiscoveryUART.Search(device.Family, device.PortName);
+                return DiscoveryUSB.Search(0x0403, 0x8961, device.Family).SingleOrDefault(t => t.Equals(device, true));
+            return DiscoveryUART.Search(device.Family, device.PortName);
         }
         /// <summary>
         /// Device description for flashers created by useing FTDI IC 
         /// </summary>
-        /// <param name="o">Device description for flasher</param>
+        /// <param name="a_device">Device description for flasher</param>
         /// <returns>Device description for FTDI factory</returns>
-        private DevDescr GetDeviceDescr(FTDIDevDescr o)
+        private DevDescr GetDeviceDescr(FTDIDevDescr a_device)
         {
-            if (o == null)
+            if (a_device == null)
                 return null;
 
             var ports = new CommFTDI().GetPorts();
-            var devices = DiscoveryFTDI.Search(ports, o.VerInt);
+            var devices = DiscoveryFTDI.Search(ports, a_device.VerInt);
             foreach (DevDescr device in devices)
             {
-                if (device.Equals(o))
+                if (device.Equals(a_device))
                     return device;
             }
 
@@ -123,7 +122,7 @@ namespace ZennoRix.Flashers
                         if (deviceDescr.MediaType == DevMediaType.Backup_USB)
                         {
                             var ftdiDevice = new FtdiDevice();
-                            ftdiDevice.SetPendingText(deviceDescr.SerialStr);
+                            ftdiDevice.SetSerialNumber(deviceDescr.SerialStr);
                             if (ftdiDevice.RunSequence())
                             {
                                 FTDIDevDescr deviceFTDI = (FTDIDevDescr)a_device;

@@ -40,12 +40,12 @@ namespace ZennoRix.Flashers
     }
 }
 
-namespace fbMxQLtjmh5QMeSnXk
+namespace XcpUdpLink
 {
     class FlasherXcpUdp : TransportBase
     {
-        object udp;
-        object ip;
+        CommUDP udp;
+        IPAddress ip;
 
         public FlasherXcpUdp(IPAddress ip)
         {
@@ -53,14 +53,14 @@ namespace fbMxQLtjmh5QMeSnXk
             this.ip = ip;
         }
 
-        public override bool TryOpen()                      { return ((CommUDP) udp).open(ip.ToString(), 5002); }
-        public override void Close()                      { ((CommUDP) udp).close(); }
-        public override void Write(byte[] b)               { ((CommUDP) udp).send(b); }
+        public override bool TryOpen()                      { return udp.open(ip.ToString(), 5002); }
+        public override void Close()                      { udp.close(); }
+        public override void Write(byte[] b)               { udp.send(b); }
         public override byte[] ReadPacket(int timeout)         {
             
-            ((CommUDP) udp).set_read_timeout(timeout);
+            udp.set_read_timeout(timeout);
             try {
-                byte[] tmp = (byte[]) ((CommUDP) udp).read();
+                byte[] tmp = udp.read();
                 if  (tmp != null) return tmp;
                 else              throw new NoAnswerException();
             }

@@ -24,20 +24,20 @@ namespace FirmwareFlasher
         FlasherProgress onProgress;
         MessageDelegate onMessage;
 
-        public Flasher(DevDescr d, FtdiDevice i, NullFlasherCommands commands)
+        public Flasher(DevDescr dev, FtdiDevice comm, NullFlasherCommands commands)
         {
             success = true;
-            dev = d;
-            comm = i;
+            this.dev = dev;
+            this.comm = comm;
             this.commands = commands;
         }
 
 
         public void Program(byte[] img)
         {
-            ProcessDelegate h = new ProcessDelegate(Process);
+            ProcessDelegate process = new ProcessDelegate(Process);
             AsyncCallback callback = new AsyncCallback(OnProcessed);
-            h.BeginInvoke(img, callback, null);
+            process.BeginInvoke(img, callback, null);
         }
 
         void OnProcessed(IAsyncResult r)
@@ -49,7 +49,7 @@ namespace FirmwareFlasher
         {
             try
             {
-                comm.SetPendingText(dev.SerialStr);
+                comm.SetSerialNumber(dev.SerialStr);
 
                 if (!comm.OpenByDescription())
                 {
@@ -70,11 +70,11 @@ namespace FirmwareFlasher
 
                 return bootMode && success;
             }
-            catch (FlasherException h7)
+            catch (FlasherException ex)
             {
                 if (onCompleted != null)
                 {
-                    onCompleted(dev, false, h7.Message);
+                    onCompleted(dev, false, ex.Message);
                 }
                 return false;
             }
@@ -151,7 +151,7 @@ namespace FirmwareFlasher
 
         void WriteImage(byte[] img)
         {
-            comm.SetPendingText(dev.SerialStr);
+            comm.SetSerialNumber(dev.SerialStr);
             bool wasOpen = comm.IsOpen();
             if (!wasOpen)
             {

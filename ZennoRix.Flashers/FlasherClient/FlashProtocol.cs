@@ -67,7 +67,7 @@ namespace FlasherClient
             Convertor.UInt32ToArray(descr.Serial, result, 0);
             result[3] = (byte)descr.Type;
             Convertor.UInt16ToArray(crcOffset, result, 4);
-            result[6] = 2;
+            result[6] = (byte)FlashCommand.Write;
             Convertor.UInt32ToArray(offset, result, 8);
             result[11] = 0;
             if (last == true)

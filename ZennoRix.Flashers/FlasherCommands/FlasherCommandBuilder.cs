@@ -14,7 +14,7 @@ namespace FlasherCommands
 		public FlasherCommandBuilder()
 		{
 			crcTool = new CRCTool();
-			crcTool.Init((CRCTool.CRCCode)4);
+			crcTool.Init(CRCTool.CRCCode.CRC32);
 		}
 
 		private byte[] BuildCommandPacket(FlashCommand command)
@@ -45,7 +45,7 @@ namespace FlasherCommands
 
 			byte[] packet = new byte[headerSize + length];
 
-			Convertor.UInt32ToArray(2, packet, 0);
+			Convertor.UInt32ToArray((uint)FlashCommand.Write, packet, 0);
 			Convertor.UInt32ToArray(address, packet, 4);
 			Array.Copy(data, address, packet, headerSize, length);
 

@@ -17,7 +17,7 @@ namespace Flashing
 		/// </summary>
 		private readonly TransportBase _Transport;
 
-		private readonly FlasherBase _tm;
+		private readonly FlasherBase _Protocol;
 
 		private FlasherProgress _Progress;
 
@@ -33,7 +33,7 @@ namespace Flashing
 		{
 			_Dev = device;
 			_Transport = transport;
-			_tm = protocol;
+			_Protocol = protocol;
 		}
 
 		/// <summary>
@@ -42,13 +42,9 @@ namespace Flashing
 		/// <param name="body">Образ прошивки</param>
 		public void Program(byte[] body)
 		{
-			ExecuteCallback execute = null;
-			AsyncCallback completed = null;
+			ExecuteCallback execute = DoProgram;
 
-			execute = DoProgram;
-			completed = OnProgramCompleted;
-
-			execute.BeginInvoke(body, completed, null);
+			execute.BeginInvoke(body, OnProgramCompleted, null);
 		}
 
 		// Обработка запросов
@@ -61,7 +57,7 @@ namespace Flashing
 			{
 				_Transport.TryOpen();
 
-				result = Flasher_BootCommand();
+				result = PrepareWrite();
 
 				if (result != FlashResult.FE_SUCCESS)
 				{
@@ -71,7 +67,7 @@ namespace Flashing
 				}
 				else
 				{
-					result = Flasher_HeapStack(body);
+					result = WriteBody(body);
 
 					if (result != FlashResult.FE_SUCCESS)
 					{
@@ -81,7 +77,7 @@ namespace Flashing
 					}
 					else
 					{
-						result = Flasher_BootStack();
+						result = StartFirmware();
 
 						if (result == FlashResult.FE_NO_ANSWER)
 						{
@@ -112,17 +108,17 @@ namespace Flashing
 		}
 
 		// Подготовка устройства к записи
-		private FlashResult Flasher_BootCommand()
+		private FlashResult PrepareWrite()
 		{
 			uint? offset = null;
 
 			try
 			{
-				return SendPacket((byte[])_tm.BuildWritePreparePacket(_Dev), ref offset);
+				return SendPacket(_Protocol.BuildWritePreparePacket(_Dev), ref offset);
 			}
 			catch (NoAnswerException)
 			{
-				return SendPacket((byte[])_tm.BuildWritePreparePacket(_Dev), ref offset);
+				return SendPacket(_Protocol.BuildWritePreparePacket(_Dev), ref offset);
 			}
 			catch (Exception ex)
 			{
@@ -133,13 +129,13 @@ namespace Flashing
 		}
 
 		// Запуск устройства после записи
-		private FlashResult Flasher_BootStack()
+		private FlashResult StartFirmware()
 		{
 			uint? offset = null;
 
 			try
 			{
-				return SendPacket((byte[])_tm.BuildStartPacket(_Dev), ref offset);
+				return SendPacket(_Protocol.BuildStartPacket(_Dev), ref offset);
 			}
 			catch (NoAnswerException)
 			{
@@ -148,7 +144,7 @@ namespace Flashing
 		}
 
 		// Запись данных блоками по 1024 байта
-		private FlashResult Flasher_HeapStack(byte[] body)
+		private FlashResult WriteBody(byte[] body)
 		{
 			int left;
 			uint? offset;
@@ -167,7 +163,7 @@ namespace Flashing
 				}
 
 				size = left > 1024 ? 1024 : left;
-				packet = (byte[])_tm.BuildDataPacket(_Dev, body, offset.Value, size, size == left);
+				packet = _Protocol.BuildDataPacket(_Dev, body, offset.Value, size, size == left);
 				result = SendPacket(packet, ref offset);
 
 				if (result != FlashResult.FE_SUCCESS)
@@ -200,7 +196,7 @@ namespace Flashing
 			sendAttempts = 3;
 			result = FlashResult.FE_SUCCESS;
 
-			if (_tm is FlashProtocol)
+			if (_Protocol is FlashProtocol)
 			{
 				command = (FlashCommand)packet[6];
 			}
@@ -218,12 +214,12 @@ namespace Flashing
 				{
 					timeout = _Dev.MediaType == DevMediaType.NAND && command == FlashCommand.Write ? 8000 : 2000;
 
-					answer = (byte[])_Transport.ReadPacket(timeout);
+					answer = _Transport.ReadPacket(timeout);
 					received = answer == null ? 0 : answer.Length;
 
 					if (received > 0)
 					{
-						response = _tm.ParseResponse(_Dev, command, answer);
+						response = _Protocol.ParseResponse(_Dev, command, answer);
 
 						if (response is FlashResult)
 						{

@@ -48,11 +48,11 @@ namespace FtdiDriver
 		{
 			device_handle.Handle = null;
 		}
-		public void SetPendingTextReplaced(string source)
+		public void SetSerialNumberFromDescription(string source)
 		{
 			portSerialNumber = FindBySerialNumber(source);
 		}
-		public void SetPendingText(string source)
+		public void SetSerialNumber(string source)
 		{
 			portSerialNumber = source;
 		}
@@ -146,7 +146,7 @@ namespace FtdiDriver
 			{
 				throw new EFTDIException(GetString(1334));
 			}
-			if (FT_SetTimeouts(device_handle.Handle, (uint)ms, (uint)50) != 0)
+			if (FT_SetTimeouts(device_handle.Handle, (uint)ms, 50) != 0)
 			{
 				throw new EFTDIException(GetString(1238));
 			}

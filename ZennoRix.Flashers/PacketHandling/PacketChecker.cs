@@ -21,9 +21,9 @@ namespace PacketHandling
 			}
 			return data;
 		}
-		public PacketChecker(DevDescr th)
+		public PacketChecker(DevDescr a_device)
 		{
-			the_device = th;
+			the_device = a_device;
 		}
 	};
 }

@@ -76,9 +76,9 @@ namespace SerialPortLink
 		public override byte[] ReadPacket(int timeout)
 		{
 			port.ReadTimeout = timeout;
-			int length1 = 1000;//заведомо больше размера посылки
+			int maxLength = 1000;//заведомо больше размера посылки
 			int cnt = 0;
-			byte[] data = new byte[length1];
+			byte[] data = new byte[maxLength];
 			try
 			{
 				data[cnt] = waitByte();
@@ -91,7 +91,7 @@ namespace SerialPortLink
 			try
 			{
 				port.ReadTimeout = 150;
-				for (; cnt < length1; cnt++)
+				for (; cnt < maxLength; cnt++)
 				{
 					data[cnt] = waitByte();
 				}

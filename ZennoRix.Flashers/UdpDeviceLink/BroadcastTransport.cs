@@ -10,8 +10,8 @@ namespace UdpDeviceLink
 {
     class BroadcastTransport : TransportBase
     {
-        object udp;
-        object checker;
+        UdpClient udp;
+        IPacketChecker checker;
 
         public BroadcastTransport(DevDescr desc)
         {
@@ -25,7 +25,7 @@ namespace UdpDeviceLink
         public override void Close()                        {              }
         public override void Write(byte[] b)                {
             IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, 5002);
-            ((UdpClient)udp).Send(b, b.Length, ep);
+            udp.Send(b, b.Length, ep);
         }
         
         public override byte[] ReadPacket(int timeout)
@@ -56,9 +56,9 @@ namespace UdpDeviceLink
         {
             try
             {
-                ((UdpClient)this.udp).Client.ReceiveTimeout = timeout;
+                this.udp.Client.ReceiveTimeout = timeout;
                 IPEndPoint ep = new IPEndPoint(IPAddress.Any, 5002);
-                byte[] datarec = (byte[])((IPacketChecker)checker).parse(((UdpClient)this.udp).Receive(ref ep));
+                byte[] datarec = checker.parse(this.udp.Receive(ref ep));
                 if (datarec != null)  return datarec;
                 else                  throw new CommTimeoutException();
             }

@@ -49,7 +49,7 @@ namespace UsbDescriptorLink
 			port.set_read_timeout(timeout);
 			try
 			{
-				byte[] data = (byte[])port.read();
+				byte[] data = port.read();
 				if (data != null)
 				{
 					return data;

@@ -50,7 +50,7 @@ namespace UsbVidPidLink
 			port.set_read_timeout(timeout);
 			try
 			{
-				byte[] data = (byte[])port.read();
+				byte[] data = port.read();
 				if (data != null)
 				{
 					return data;
