@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using ZennoRix.PlasmaProc;
-
 namespace ZennoRix.PlasmaProc
 {
     public enum ProcessType : byte

@@ -13,7 +13,7 @@ namespace ZennoRix.PlasmaProc
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			System.ComponentModel.ComponentResourceManager resources = this.toolComponent;
+			System.ComponentModel.ComponentResourceManager resources = this.componentResources;
 			this.processList = new System.Windows.Forms.ListBox();
 			this.addVariantButton = new System.Windows.Forms.Button();
 			this.removeButton = new System.Windows.Forms.Button();
@@ -99,7 +99,7 @@ namespace ZennoRix.PlasmaProc
 			this.processList.Name = GetObjectById(632);
 			this.processList.Sorted = true;
 			this.toolTip.SetToolTip(this.processList, resources.GetString(GetObjectById(658)));
-			this.processList.Click += new System.EventHandler(this.HandleToolbarClick);
+			this.processList.Click += new System.EventHandler(this.HandleProcessListClick);
 			// 
 			// addVariantButton
 			// 
@@ -107,7 +107,7 @@ namespace ZennoRix.PlasmaProc
 			this.addVariantButton.Name = GetObjectById(700);
 			this.toolTip.SetToolTip(this.addVariantButton, resources.GetString(GetObjectById(716)));
 			this.addVariantButton.UseVisualStyleBackColor = true;
-			this.addVariantButton.Click += new System.EventHandler(this.HandleRebuildClick);
+			this.addVariantButton.Click += new System.EventHandler(this.HandleNewClick);
 			// 
 			// removeButton
 			// 
@@ -159,7 +159,7 @@ namespace ZennoRix.PlasmaProc
 			this.actionButton.Name = GetObjectById(1012);
 			this.toolTip.SetToolTip(this.actionButton, resources.GetString(GetObjectById(1026)));
 			this.actionButton.UseVisualStyleBackColor = true;
-			this.actionButton.Click += new System.EventHandler(this.OnSelectionChanged);
+			this.actionButton.Click += new System.EventHandler(this.HandleSelectClick);
 			// 
 			// variantBox
 			// 
@@ -791,9 +791,9 @@ namespace ZennoRix.PlasmaProc
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
 			this.Name = GetObjectById(4592);
 			this.toolTip.SetToolTip(this, resources.GetString(GetObjectById(4634)));
-			this.Activated += new System.EventHandler(this.HandleReloadRequest);
+			this.Activated += new System.EventHandler(this.HandleFormActivated);
 			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.HandleFormClosing);
-			this.Load += new System.EventHandler(this.HandleRefreshClick);
+			this.Load += new System.EventHandler(this.HandleFormLoad);
 			((System.ComponentModel.ISupportInitialize)(this.durationValue)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.altitudeNumeric)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.flowRateMax)).EndInit();

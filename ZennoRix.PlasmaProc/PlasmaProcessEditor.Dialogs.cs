@@ -36,7 +36,7 @@ namespace ZennoRix.PlasmaProc
       processList.SelectedIndex = index;
     }
 
-    private void OnSelectionChanged(object sender, EventArgs e)
+    private void HandleSelectClick(object sender, EventArgs e)
     {
       RefreshSelection();
     }
@@ -47,7 +47,7 @@ namespace ZennoRix.PlasmaProc
       if (processList.SelectedItem != null)
       {
         selectedDescriptor = processList.SelectedItem as PlasmaProcessDescr;
-        pendingIndex = selectedDescriptor.ID;
+        pendingId = selectedDescriptor.ID;
       }
       else
       {
@@ -60,7 +60,7 @@ namespace ZennoRix.PlasmaProc
     private void SaveProcessesToFile()
     {
       SaveFileDialog dialog = new SaveFileDialog();
-      dialog.Filter = (string)GetObjectById(484);
+      dialog.Filter = GetObjectById(484);
       dialog.FilterIndex = 1;
       if (dialog.ShowDialog() != DialogResult.OK)
       {
@@ -81,7 +81,7 @@ namespace ZennoRix.PlasmaProc
     private void LoadProcessesFromFile()
     {
       OpenFileDialog dialog = new OpenFileDialog();
-      dialog.Filter = (string)GetObjectById(484);
+      dialog.Filter = GetObjectById(484);
       dialog.FilterIndex = 1;
       dialog.Multiselect = false;
       if (dialog.ShowDialog() != DialogResult.OK)

@@ -15,7 +15,7 @@ namespace ZennoRix.PlasmaProc
             int processId = GetDescrId(currentProcess);
             currentProcess = CreateDefaultProcess();
             SetDescrId(currentProcess, processId);
-            if (!HasDuplicateName())
+            if (!SetUniqueName())
             {
                 return false;
             }
@@ -40,13 +40,13 @@ namespace ZennoRix.PlasmaProc
         }
 
         #region Методы
-        private void HandleRefreshClick(object sender, EventArgs e)
+        private void HandleFormLoad(object sender, EventArgs e)
         {
             LoadFile(fileName);
             RefreshScreenset();
         }
 
-        private void HandleReloadRequest(object sender, EventArgs e)
+        private void HandleFormActivated(object sender, EventArgs e)
         {
             RefreshScreenset();
         }
@@ -61,7 +61,7 @@ namespace ZennoRix.PlasmaProc
             ShowProcess(ScreensetProcess);
             if (GetDescrId(ScreensetProcess) > -1)
             {
-                BuildProcessList(true);
+                AddProcess(true);
             }
             else
             {
@@ -70,7 +70,7 @@ namespace ZennoRix.PlasmaProc
             ScreensetProcess = null;
         }
 
-        private void BuildProcessList(bool copyScreenset)
+        private void AddProcess(bool copyScreenset)
         {
             PlasmaProcessDescr Process;
             if (copyScreenset)
@@ -86,7 +86,7 @@ namespace ZennoRix.PlasmaProc
             int newId = GetXmlOperationsId(xmlOperations);
             SetXmlOperationsId(xmlOperations, newId + 1);
             SetDescrId(Process, newId);
-            pendingIndex = GetDescrId(Process);
+            pendingId = GetDescrId(Process);
             while (ContainsName((string)GetDescrName(Process)))
             {
                 SetDescrName(Process, ConcatStrings(GetDescrName(Process), GetObjectById(424)));
@@ -111,18 +111,18 @@ namespace ZennoRix.PlasmaProc
                 SetPierceDelay(Process, ConvertDecimalToDouble(GetNumericValue(flowRateMax)));
                 SetJumpHeight(Process, ConvertDecimalToDouble(GetNumericValue(heightInput)));
                 SetCuttingHeight(Process, ConvertDecimalToDouble(GetNumericValue(cuttingHeightInput)));
-                SetGasFlow(Process, ConvertDecimalToDouble(GetNumericValue(gasFlowMin)));
-                SetPressure(Process, ConvertDecimalToDouble(GetNumericValue(pressureMin)));
-                SetCurrent(Process, ConvertDecimalToDouble(GetNumericValue(currentInput)));
-                SetDensity(Process, ConvertDecimalToInt(GetNumericValue(densityNumeric)));
-                SetTemperature(Process, ConvertDecimalToInt(GetNumericValue(temperatureInput)));
-                SetEnabled(Process, ConvertBool(GetCheckBoxChecked(enableCheckBox)));
-                SetDuration(Process, ConvertDecimalToDouble(GetNumericValue(durationValue)));
-                SetCount(Process, ConvertDecimalToDouble(GetNumericValue(countInput)));
+                SetCuttingVoltage(Process, ConvertDecimalToDouble(GetNumericValue(gasFlowMin)));
+                SetSafetyVoltDiff(Process, ConvertDecimalToDouble(GetNumericValue(pressureMin)));
+                SetArcOkDelayAfter(Process, ConvertDecimalToDouble(GetNumericValue(currentInput)));
+                SetThcSpeed(Process, ConvertDecimalToInt(GetNumericValue(densityNumeric)));
+                SetRegFeedMin(Process, ConvertDecimalToInt(GetNumericValue(temperatureInput)));
+                SetHasExternalAxisZ(Process, GetCheckBoxChecked(enableCheckBox));
+                SetPreheatTime(Process, ConvertDecimalToDouble(GetNumericValue(durationValue)));
+                SetPreheatHeight(Process, ConvertDecimalToDouble(GetNumericValue(countInput)));
                 SetRegLowerLimit(Process, ConvertDecimalToDouble(GetNumericValue(densityMin)));
                 SetRegUpperLimit(Process, ConvertDecimalToDouble(GetNumericValue(efficiencyNumeric)));
-                SetAveragePressure(Process, ConvertDecimalToDouble(GetNumericValue(pressureAverage)));
-                SetInletTemperature(Process, ConvertDecimalToDouble(GetNumericValue(inletTempNumeric)));
+                SetMovesHeight(Process, ConvertDecimalToDouble(GetNumericValue(pressureAverage)));
+                SetVoltageDivider(Process, ConvertDecimalToDouble(GetNumericValue(inletTempNumeric)));
                 return Process;
             }
             catch
@@ -133,10 +133,10 @@ namespace ZennoRix.PlasmaProc
 
         private void SelectScreensetProcess()
         {
-            bool Flag;
+            bool found;
             int foundId;
             currentProcess = new PlasmaProcessDescr();
-            Flag = false;
+            found = false;
             foundId = -1;
             foreach (PlasmaProcessDescr Proc in descriptions)
             {
@@ -146,9 +146,9 @@ namespace ZennoRix.PlasmaProc
                 }
                 SetDescrId(ScreensetProcess, GetDescrId(Proc));
                 foundId = GetDescrId(Proc);
-                pendingIndex = GetDescrId(Proc);
+                pendingId = GetDescrId(Proc);
                 CopyDescrFrom(Proc, ScreensetProcess);
-                Flag = true;
+                found = true;
                 break;
             }
             if (foundId > -1)
@@ -165,13 +165,13 @@ namespace ZennoRix.PlasmaProc
                     break;
                 }
             }
-            if (!Flag)
+            if (!found)
             {
-                BuildProcessList(true);
+                AddProcess(true);
             }
         }
 
-        private void HandleProcessChanged(object sender, EventArgs e)
+        private void HandleProcessListDoubleClick(object sender, EventArgs e)
         {
             if (GetListSelectedItem(processList) != null)
             {
@@ -207,11 +207,11 @@ namespace ZennoRix.PlasmaProc
             }
             if (!e.Cancel && saveOnClose)
             {
-                if (selectedDescriptor == null && pendingIndex != int.MinValue)
+                if (selectedDescriptor == null && pendingId != int.MinValue)
                 {
                     foreach (PlasmaProcessDescr Proc in (IEnumerable)GetListItems(processList))
                     {
-                        if (GetDescrId(Proc) != pendingIndex)
+                        if (GetDescrId(Proc) != pendingId)
                         {
                             continue;
                         }
@@ -227,14 +227,14 @@ namespace ZennoRix.PlasmaProc
         }
 
         #region Методы
-        private void HandleProcessTypeChanged(object sender, EventArgs e)
+        private void HandleFieldChanged(object sender, EventArgs e)
         {
             ComboBox TempCombo = sender as ComboBox;
             if (TempCombo != null && TempCombo == typeBox)
             {
                 UpdateFieldVisibility(GetVariantProcessType((ProcessVariant)GetComboSelectedItem(TempCombo)));
             }
-            OnSelectionChanged();
+            MarkChanged();
         }
 
         private void HandleApplyClick(object sender, EventArgs e)
@@ -242,9 +242,9 @@ namespace ZennoRix.PlasmaProc
             SynchronizeProcesses();
         }
 
-        private void HandleRebuildClick(object sender, EventArgs e)
+        private void HandleNewClick(object sender, EventArgs e)
         {
-            BuildProcessList(false);
+            AddProcess(false);
         }
         #endregion
 
@@ -263,7 +263,7 @@ namespace ZennoRix.PlasmaProc
             return Found;
         }
 
-        private void HandleToolbarClick(object sender, EventArgs e)
+        private void HandleProcessListClick(object sender, EventArgs e)
         {
             PlasmaProcessDescr Process;
             UnsubscribeChangeHandlers();

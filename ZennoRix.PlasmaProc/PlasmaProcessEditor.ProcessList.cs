@@ -141,13 +141,13 @@ namespace ZennoRix.PlasmaProc
          }
       }
 
-      private void OnSelectionChanged()
+      private void MarkChanged()
       {
          hasChanges = true;
          removeButton.Enabled = (processList.SelectedItem != null);
       }
 
-      private bool HasDuplicateName()
+      private bool SetUniqueName()
       {
          bool result = true;
 

@@ -131,7 +131,7 @@ namespace ZennoRix.PlasmaProc
             }
         }
 
-        private void OnValueChanged(object sender, EventArgs e)
+        private void HandleExternalAxisChanged(object sender, EventArgs e)
         {
             if (GetCheckBoxChecked(enableCheckBox))
             {
@@ -188,7 +188,7 @@ namespace ZennoRix.PlasmaProc
                 ShowControl(infoLabel);
             }
 
-            OnSelectionChanged();
+            MarkChanged();
         }
 
         private void SetDescriptor(PlasmaProcessDescr descriptor)

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ZennoRix.Tools;
 using System.Resources;
@@ -12,7 +11,7 @@ namespace ZennoRix.PlasmaProc
     public partial class PlasmaProcessEditor : Form {
         #region Fields
 
-        CustomComponentRM toolComponent;
+        CustomComponentRM componentResources;
         ResourceManager resources;
 
         PlasmaProcessDescr screensetProcess;
@@ -22,7 +21,7 @@ namespace ZennoRix.PlasmaProc
         List<ProcessVariant> processVariants;
         List<PlasmaProcessDescr> descriptions;
 
-        int pendingIndex;
+        int pendingId;
         string fileName;
         string lastProcessName;
         bool hasChanges;
@@ -108,8 +107,8 @@ namespace ZennoRix.PlasmaProc
         public PlasmaProcessEditor(string a_filename, string a_lastproc, Assembly callingAssembly) {
             processVariants = new List<ProcessVariant>();
             descriptions = new List<PlasmaProcessDescr>();
-            pendingIndex = int.MinValue;
-            toolComponent = new CustomComponentRM(callingAssembly, 
+            pendingId = int.MinValue;
+            componentResources = new CustomComponentRM(callingAssembly, 
                         typeof(PlasmaProcessEditor).Assembly, 
                         typeof(PlasmaProcessEditor));
             InitializeResources(callingAssembly);
@@ -134,107 +133,105 @@ namespace ZennoRix.PlasmaProc
         }
         #endregion
         #region Method
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void UnsubscribeChangeHandlers() {
             gasFlowMin.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             densityMin.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             cuttingHeightInput.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             currentInput.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             inletNumeric.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             countInput.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             flowRateMax.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             densityNumeric.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             heightInput.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             pressureMin.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             altitudeNumeric.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             temperatureInput.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             exitNumeric.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             durationValue.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             angleInput.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             pressureAverage.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             efficiencyNumeric.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             inletTempNumeric.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             densityMax.ValueChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             enableCheckBox.CheckedChanged -= 
-                OnValueChanged;
+                HandleExternalAxisChanged;
             nameTextBox.TextChanged -= 
                 FilterProcessesByName;
             commentTextBox.TextChanged -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             processList.DoubleClick -= 
-                HandleProcessChanged;
+                HandleProcessListDoubleClick;
             typeBox.SelectionChangeCommitted -= 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void SubscribeChangeHandlers() {
             inletNumeric.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             altitudeNumeric.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             densityNumeric.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             processList.DoubleClick += 
-                HandleProcessChanged;
+                HandleProcessListDoubleClick;
             temperatureInput.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             commentTextBox.TextChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             countInput.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             currentInput.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             gasFlowMin.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             efficiencyNumeric.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             inletTempNumeric.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             typeBox.SelectionChangeCommitted += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             densityMax.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             angleInput.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             exitNumeric.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             durationValue.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             pressureAverage.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             flowRateMax.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             enableCheckBox.CheckedChanged += 
-                OnValueChanged;
+                HandleExternalAxisChanged;
             densityMin.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             nameTextBox.TextChanged += 
                 FilterProcessesByName;
             pressureMin.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             cuttingHeightInput.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
             heightInput.ValueChanged += 
-                HandleProcessTypeChanged;
+                HandleFieldChanged;
         }
 
         
@@ -246,7 +243,6 @@ namespace ZennoRix.PlasmaProc
         /// <param name="msg"></param>
         /// <param name="keyData"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
             
             Type t = this.ActiveControl.GetType();
@@ -278,8 +274,7 @@ namespace ZennoRix.PlasmaProc
 
         #region Event
         // Фильтрация списка процессов по введенному имени
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        void FilterProcessesByName(object o, EventArgs s) {
+        void FilterProcessesByName(object sender, EventArgs e) {
             variantBox.SelectedItem = variantBox.Items[variantBox.Items.Count - 1];
             string sName = nameTextBox.Text.Trim();
             if (sName.Length <= 0) {
@@ -291,8 +286,8 @@ namespace ZennoRix.PlasmaProc
             }
             processList.Items.Clear();
             for (int i = 0; i < descriptions.Count; i++) {
-                string sEnergySourceName = descriptions[i].ToString();
-                if (sEnergySourceName.IndexOf(sName, 
+                string sDescription = descriptions[i].ToString();
+                if (sDescription.IndexOf(sName, 
                         StringComparison.OrdinalIgnoreCase) < 0)
                     continue;
                 processList.Items.Add(descriptions[i]);

@@ -3,7 +3,6 @@ namespace ZennoRix.PlasmaProc
 	using System;
 	using System.Collections.Generic;
 	using System.Windows.Forms;
-	using ZennoRix;
 
 	public partial class PlasmaProcessEditor : Form
 	{
@@ -536,52 +535,52 @@ namespace ZennoRix.PlasmaProc
 		{
 			((PlasmaProcessDescr)descr).CuttingHeight = value;
 		}
-		internal static void SetGasFlow(object descr, double value)
+		internal static void SetCuttingVoltage(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).CuttingVoltage = value;
 		}
 
-		internal static void SetPressure(object descr, double value)
+		internal static void SetSafetyVoltDiff(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).SafetyVoltDiff = value;
 		}
 
-		internal static void SetCurrent(object descr, double value)
+		internal static void SetArcOkDelayAfter(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).ArcOkDelayAfter = value;
 		}
 
-		internal static void SetDensity(object descr, int value)
+		internal static void SetThcSpeed(object descr, int value)
 		{
 			((PlasmaProcessDescr)descr).THCSpeed = value;
 		}
 
-		internal static void SetTemperature(object descr, int value)
+		internal static void SetRegFeedMin(object descr, int value)
 		{
 			((PlasmaProcessDescr)descr).RegFeedMin = value;
 		}
 
-		internal static void SetEnabled(object descr, bool value)
+		internal static void SetHasExternalAxisZ(object descr, bool value)
 		{
 			((PlasmaProcessDescr)descr).HasExternalAxisZ = value;
 		}
 
-		internal static void SetDuration(object descr, double value)
+		internal static void SetPreheatTime(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).PreheatTime = value;
 		}
 
-		internal static void SetCount(object descr, double value)
+		internal static void SetPreheatHeight(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).PreheatHeight = value;
 		}
 
-		internal static void SetAveragePressure(object descr, double value)
+		internal static void SetMovesHeight(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).MovesHeight = value;
 		}
 
-		internal static void SetInletTemperature(object descr, double value)
+		internal static void SetVoltageDivider(object descr, double value)
 		{
 			((PlasmaProcessDescr)descr).VoltageDivider = value;
 		}
@@ -589,11 +588,6 @@ namespace ZennoRix.PlasmaProc
 		internal static int ConvertDecimalToInt(decimal value)
 		{
 			return Convert.ToInt32(value);
-		}
-
-		internal static bool ConvertBool(bool value)
-		{
-			return value;
 		}
 	}
 }
