@@ -10,8 +10,6 @@ namespace THCPlugin
   using System.Net;
   using System.Reflection;
   using System.Resources;
-  using System.Runtime.ExceptionServices;
-  using System.Runtime.InteropServices;
   using System.Threading;
   using System.Windows.Forms;
 
@@ -45,26 +43,25 @@ namespace THCPlugin
 
     public THCConfig(DevDescr d)
     {
-      bool flag = false;
+      bool constructed = false;
       try
       {
         this.InitializeComponent();
-        this.cntrl = new THCControl((string) null, "");
+        this.cntrl = new THCControl(null, "");
         this.cntrl.OnReceive += new THCControl.ReceiveDataDelegate(this.THCControl_OnReceive);
         this.DiscSemaphore = new Semaphore(0, 1);
         this.SelectDevice(d);
         this.resmgr = new ResourceManager("THCPlugin.Messages", Assembly.GetExecutingAssembly());
-        flag = true;
+        constructed = true;
       }
       finally
       {
-        if (!flag)
+        if (!constructed)
           base.Dispose(true);
       }
     }
 
-    [HandleProcessCorruptedStateExceptions]
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected override void Dispose(bool disposing)
     {
       if (disposing)
         try
@@ -82,7 +79,7 @@ namespace THCPlugin
 
     private void InitializeComponent()
     {
-      this.components = (IContainer) new Container();
+      this.components = new Container();
       ComponentResourceManager componentResourceManager = new ComponentResourceManager(typeof (THCConfig));
       this.toolTip1 = new ToolTip(this.components);
       this.lbDevices = new ListBox();
@@ -107,124 +104,121 @@ namespace THCPlugin
       this.SuspendLayout();
       this.Text = "THC control v.1.2.362";
       this.toolTip1.ToolTipTitle = "Desired voltage selection";
-      componentResourceManager.ApplyResources((object) this.lbDevices, "lbDevices");
+      componentResourceManager.ApplyResources(this.lbDevices, "lbDevices");
       this.lbDevices.ContextMenuStrip = this.contextMenuStrip1;
       this.lbDevices.DrawMode = DrawMode.OwnerDrawFixed;
       this.lbDevices.FormattingEnabled = true;
       this.lbDevices.Name = "lbDevices";
-      this.toolTip1.SetToolTip((Control) this.lbDevices, componentResourceManager.GetString("lbDevices.ToolTip"));
+      this.toolTip1.SetToolTip(this.lbDevices, componentResourceManager.GetString("lbDevices.ToolTip"));
       this.lbDevices.DrawItem += new DrawItemEventHandler(this.LbDevices_DrawItem);
       this.lbDevices.SelectedIndexChanged += new EventHandler(this.LbDevices_SelectedIndexChanged);
-      componentResourceManager.ApplyResources((object) this.contextMenuStrip1, "contextMenuStrip1");
+      componentResourceManager.ApplyResources(this.contextMenuStrip1, "contextMenuStrip1");
       this.contextMenuStrip1.Items.AddRange(new ToolStripItem[1]
       {
-        (ToolStripItem) this.reprogramToolStripMenuItem
+        this.reprogramToolStripMenuItem
       });
       this.contextMenuStrip1.Name = "contextMenuStrip1";
-      this.toolTip1.SetToolTip((Control) this.contextMenuStrip1, componentResourceManager.GetString("contextMenuStrip1.ToolTip"));
-      componentResourceManager.ApplyResources((object) this.reprogramToolStripMenuItem, "reprogramToolStripMenuItem");
+      this.toolTip1.SetToolTip(this.contextMenuStrip1, componentResourceManager.GetString("contextMenuStrip1.ToolTip"));
+      componentResourceManager.ApplyResources(this.reprogramToolStripMenuItem, "reprogramToolStripMenuItem");
       this.reprogramToolStripMenuItem.Name = "reprogramToolStripMenuItem";
       this.reprogramToolStripMenuItem.Click += new EventHandler(this.ReprogramToolStripMenuItem_Click);
-      componentResourceManager.ApplyResources((object) this.butRefresh, "butRefresh");
+      componentResourceManager.ApplyResources(this.butRefresh, "butRefresh");
       this.butRefresh.Name = "butRefresh";
-      this.toolTip1.SetToolTip((Control) this.butRefresh, componentResourceManager.GetString("butRefresh.ToolTip"));
+      this.toolTip1.SetToolTip(this.butRefresh, componentResourceManager.GetString("butRefresh.ToolTip"));
       this.butRefresh.UseVisualStyleBackColor = true;
       this.butRefresh.Click += new EventHandler(this.ButRefresh_Click);
-      componentResourceManager.ApplyResources((object) this.rbStatic, "rbStatic");
+      componentResourceManager.ApplyResources(this.rbStatic, "rbStatic");
       this.rbStatic.Checked = true;
       this.rbStatic.Name = "rbStatic";
       this.rbStatic.TabStop = true;
-      this.toolTip1.SetToolTip((Control) this.rbStatic, componentResourceManager.GetString("rbStatic.ToolTip"));
+      this.toolTip1.SetToolTip(this.rbStatic, componentResourceManager.GetString("rbStatic.ToolTip"));
       this.rbStatic.UseVisualStyleBackColor = true;
       this.rbStatic.CheckedChanged += new EventHandler(this.rbStatic_CheckedChanged);
-      componentResourceManager.ApplyResources((object) this.rbDHCP, "rbDHCP");
+      componentResourceManager.ApplyResources(this.rbDHCP, "rbDHCP");
       this.rbDHCP.Name = "rbDHCP";
-      this.toolTip1.SetToolTip((Control) this.rbDHCP, componentResourceManager.GetString("rbDHCP.ToolTip"));
+      this.toolTip1.SetToolTip(this.rbDHCP, componentResourceManager.GetString("rbDHCP.ToolTip"));
       this.rbDHCP.UseVisualStyleBackColor = true;
-      componentResourceManager.ApplyResources((object) this.ipAddress, "ipAddress");
+      componentResourceManager.ApplyResources(this.ipAddress, "ipAddress");
       this.ipAddress.AllowInternalTab = false;
       this.ipAddress.AutoHeight = true;
-      Color color1 = SystemColors.Window;
-      this.ipAddress.BackColor = color1;
+      this.ipAddress.BackColor = SystemColors.Window;
       this.ipAddress.BorderStyle = BorderStyle.Fixed3D;
       this.ipAddress.Cursor = Cursors.IBeam;
       this.ipAddress.Name = "ipAddress";
       this.ipAddress.ReadOnly = false;
-      this.toolTip1.SetToolTip((Control) this.ipAddress, componentResourceManager.GetString("ipAddress.ToolTip"));
+      this.toolTip1.SetToolTip(this.ipAddress, componentResourceManager.GetString("ipAddress.ToolTip"));
       this.ipAddress.Leave += new EventHandler(this.IPAddress_Leave);
-      componentResourceManager.ApplyResources((object) this.label5, "label5");
+      componentResourceManager.ApplyResources(this.label5, "label5");
       this.label5.Name = "label5";
-      this.toolTip1.SetToolTip((Control) this.label5, componentResourceManager.GetString("label5.ToolTip"));
-      componentResourceManager.ApplyResources((object) this.label6, "label6");
+      this.toolTip1.SetToolTip(this.label5, componentResourceManager.GetString("label5.ToolTip"));
+      componentResourceManager.ApplyResources(this.label6, "label6");
       this.label6.Name = "label6";
-      this.toolTip1.SetToolTip((Control) this.label6, componentResourceManager.GetString("label6.ToolTip"));
-      componentResourceManager.ApplyResources((object) this.ipMask, "ipMask");
+      this.toolTip1.SetToolTip(this.label6, componentResourceManager.GetString("label6.ToolTip"));
+      componentResourceManager.ApplyResources(this.ipMask, "ipMask");
       this.ipMask.AllowInternalTab = false;
       this.ipMask.AutoHeight = true;
-      Color color2 = SystemColors.Window;
-      this.ipMask.BackColor = color2;
+      this.ipMask.BackColor = SystemColors.Window;
       this.ipMask.BorderStyle = BorderStyle.Fixed3D;
       this.ipMask.Cursor = Cursors.IBeam;
       this.ipMask.Name = "ipMask";
       this.ipMask.ReadOnly = false;
-      this.toolTip1.SetToolTip((Control) this.ipMask, componentResourceManager.GetString("ipMask.ToolTip"));
-      componentResourceManager.ApplyResources((object) this.butChangeIP, "butChangeIP");
+      this.toolTip1.SetToolTip(this.ipMask, componentResourceManager.GetString("ipMask.ToolTip"));
+      componentResourceManager.ApplyResources(this.butChangeIP, "butChangeIP");
       this.butChangeIP.Name = "butChangeIP";
-      this.toolTip1.SetToolTip((Control) this.butChangeIP, componentResourceManager.GetString("butChangeIP.ToolTip"));
+      this.toolTip1.SetToolTip(this.butChangeIP, componentResourceManager.GetString("butChangeIP.ToolTip"));
       this.butChangeIP.UseVisualStyleBackColor = true;
       this.butChangeIP.Click += new EventHandler(this.ButChangeIP_Click);
-      componentResourceManager.ApplyResources((object) this.butResetIP, "butResetIP");
+      componentResourceManager.ApplyResources(this.butResetIP, "butResetIP");
       this.butResetIP.Name = "butResetIP";
-      this.toolTip1.SetToolTip((Control) this.butResetIP, componentResourceManager.GetString("butResetIP.ToolTip"));
+      this.toolTip1.SetToolTip(this.butResetIP, componentResourceManager.GetString("butResetIP.ToolTip"));
       this.butResetIP.UseVisualStyleBackColor = true;
       this.butResetIP.Click += new EventHandler(this.ButResetIP_Click);
-      componentResourceManager.ApplyResources((object) this.labWrongIP, "labWrongIP");
-      Color color3 = Color.Red;
-      this.labWrongIP.ForeColor = color3;
+      componentResourceManager.ApplyResources(this.labWrongIP, "labWrongIP");
+      this.labWrongIP.ForeColor = Color.Red;
       this.labWrongIP.Name = "labWrongIP";
-      this.toolTip1.SetToolTip((Control) this.labWrongIP, componentResourceManager.GetString("labWrongIP.ToolTip"));
-      componentResourceManager.ApplyResources((object) this.label1, "label1");
+      this.toolTip1.SetToolTip(this.labWrongIP, componentResourceManager.GetString("labWrongIP.ToolTip"));
+      componentResourceManager.ApplyResources(this.label1, "label1");
       this.label1.Name = "label1";
-      this.toolTip1.SetToolTip((Control) this.label1, componentResourceManager.GetString("label1.ToolTip"));
-      componentResourceManager.ApplyResources((object) this.tbFeatureCode, "tbFeatureCode");
+      this.toolTip1.SetToolTip(this.label1, componentResourceManager.GetString("label1.ToolTip"));
+      componentResourceManager.ApplyResources(this.tbFeatureCode, "tbFeatureCode");
       this.tbFeatureCode.Name = "tbFeatureCode";
-      this.toolTip1.SetToolTip((Control) this.tbFeatureCode, componentResourceManager.GetString("tbFeatureCode.ToolTip"));
+      this.toolTip1.SetToolTip(this.tbFeatureCode, componentResourceManager.GetString("tbFeatureCode.ToolTip"));
       this.tbFeatureCode.TextChanged += new EventHandler(this.TbFeatureCode_TextChanged);
-      componentResourceManager.ApplyResources((object) this.butActivate, "butActivate");
+      componentResourceManager.ApplyResources(this.butActivate, "butActivate");
       this.butActivate.Name = "butActivate";
-      this.toolTip1.SetToolTip((Control) this.butActivate, componentResourceManager.GetString("butActivate.ToolTip"));
+      this.toolTip1.SetToolTip(this.butActivate, componentResourceManager.GetString("butActivate.ToolTip"));
       this.butActivate.UseVisualStyleBackColor = true;
       this.butActivate.Click += new EventHandler(this.ButActivate_Click);
-      componentResourceManager.ApplyResources((object) this.cbLogging, "cbLogging");
+      componentResourceManager.ApplyResources(this.cbLogging, "cbLogging");
       this.cbLogging.Name = "cbLogging";
-      this.toolTip1.SetToolTip((Control) this.cbLogging, componentResourceManager.GetString("cbLogging.ToolTip"));
+      this.toolTip1.SetToolTip(this.cbLogging, componentResourceManager.GetString("cbLogging.ToolTip"));
       this.cbLogging.UseVisualStyleBackColor = true;
-      componentResourceManager.ApplyResources((object) this.butSelect, "butSelect");
+      componentResourceManager.ApplyResources(this.butSelect, "butSelect");
       this.butSelect.Name = "butSelect";
-      this.toolTip1.SetToolTip((Control) this.butSelect, componentResourceManager.GetString("butSelect.ToolTip"));
+      this.toolTip1.SetToolTip(this.butSelect, componentResourceManager.GetString("butSelect.ToolTip"));
       this.butSelect.UseVisualStyleBackColor = true;
       this.butSelect.Click += new EventHandler(this.ButSelect_Click);
-      componentResourceManager.ApplyResources((object) this, "$this");
+      componentResourceManager.ApplyResources(this, "$this");
       this.AutoScaleMode = AutoScaleMode.Font;
-      this.Controls.Add((Control) this.butSelect);
-      this.Controls.Add((Control) this.cbLogging);
-      this.Controls.Add((Control) this.label1);
-      this.Controls.Add((Control) this.butActivate);
-      this.Controls.Add((Control) this.tbFeatureCode);
-      this.Controls.Add((Control) this.labWrongIP);
-      this.Controls.Add((Control) this.butRefresh);
-      this.Controls.Add((Control) this.rbStatic);
-      this.Controls.Add((Control) this.ipMask);
-      this.Controls.Add((Control) this.butResetIP);
-      this.Controls.Add((Control) this.label5);
-      this.Controls.Add((Control) this.butChangeIP);
-      this.Controls.Add((Control) this.label6);
-      this.Controls.Add((Control) this.lbDevices);
-      this.Controls.Add((Control) this.ipAddress);
-      this.Controls.Add((Control) this.rbDHCP);
+      this.Controls.Add(this.butSelect);
+      this.Controls.Add(this.cbLogging);
+      this.Controls.Add(this.label1);
+      this.Controls.Add(this.butActivate);
+      this.Controls.Add(this.tbFeatureCode);
+      this.Controls.Add(this.labWrongIP);
+      this.Controls.Add(this.butRefresh);
+      this.Controls.Add(this.rbStatic);
+      this.Controls.Add(this.ipMask);
+      this.Controls.Add(this.butResetIP);
+      this.Controls.Add(this.label5);
+      this.Controls.Add(this.butChangeIP);
+      this.Controls.Add(this.label6);
+      this.Controls.Add(this.lbDevices);
+      this.Controls.Add(this.ipAddress);
+      this.Controls.Add(this.rbDHCP);
       this.FormBorderStyle = FormBorderStyle.FixedDialog;
       this.Name = "THCConfig";
-      this.toolTip1.SetToolTip((Control) this, componentResourceManager.GetString("$this.ToolTip"));
+      this.toolTip1.SetToolTip(this, componentResourceManager.GetString("$this.ToolTip"));
       this.FormClosing += new FormClosingEventHandler(this.THCConfig_FormClosing);
       this.Load += new EventHandler(this.THCConfig_Load);
       this.Shown += new EventHandler(this.THCConfig_Shown);
@@ -233,7 +227,7 @@ namespace THCPlugin
       this.PerformLayout();
     }
 
-    private void Refresh()
+    private void RefreshDevices()
     {
       this.labWrongIP.Visible = false;
       this.Cursor = Cursors.WaitCursor;
@@ -244,7 +238,7 @@ namespace THCPlugin
         int index = 0;
         do
         {
-          this.lbDevices.Items.Add((object) ipDevDescrArray[index]);
+          this.lbDevices.Items.Add(ipDevDescrArray[index]);
           ++index;
         }
         while (index < ipDevDescrArray.Length);
@@ -254,24 +248,24 @@ namespace THCPlugin
 
     private void TryToRefresh()
     {
-      this.Refresh();
+      this.RefreshDevices();
     }
 
     private void SelectDevice(DevDescr d)
     {
-      if ((object) d == null)
+      if (d == null)
       {
-        this.lbDevices.SelectedItem = (object) null;
+        this.lbDevices.SelectedItem = null;
       }
       else
       {
-        IPDevDescr ipDevDescr = (IPDevDescr) null;
+        IPDevDescr ipDevDescr = null;
         try
         {
           int index = 0;
           while (index < this.lbDevices.Items.Count)
           {
-            if (d.Equals((object) (IPDevDescr) this.lbDevices.Items[index]))
+            if (d.Equals((IPDevDescr) this.lbDevices.Items[index]))
               ipDevDescr = (IPDevDescr) this.lbDevices.Items[index];
             ++index;
           }
@@ -279,10 +273,10 @@ namespace THCPlugin
         catch (Exception ex)
         {
         }
-        if ((object) ipDevDescr == null && this.lbDevices.Items.Count > 0)
+        if (ipDevDescr == null && this.lbDevices.Items.Count > 0)
           ipDevDescr = (IPDevDescr) this.lbDevices.Items[0];
-        if (this.lbDevices.SelectedItem != (object) ipDevDescr)
-          this.lbDevices.SelectedItem = (object) ipDevDescr;
+        if (this.lbDevices.SelectedItem != ipDevDescr)
+          this.lbDevices.SelectedItem = ipDevDescr;
       }
     }
 
@@ -292,7 +286,7 @@ namespace THCPlugin
       this.cntrl.Disconnect();
       if (!this.CheckVer(d))
       {
-        this.DevDcr = (IPDevDescr) null;
+        this.DevDcr = null;
       }
       else
       {
@@ -310,7 +304,6 @@ namespace THCPlugin
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool CheckVer(IPDevDescr d)
     {
       return Module1.VerProper(d) || MessageBox.Show(this.resmgr.GetString("strConfigVerIncompatText"), this.resmgr.GetString("strConfigVerIncompatCaption"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes && this.DoUpload(d);
@@ -318,7 +311,7 @@ namespace THCPlugin
 
     private void SendIPChange()
     {
-      if ((object) this.DevDcr == null)
+      if (this.DevDcr == null)
         return;
       if (this.rbStatic.Checked)
       {
@@ -338,7 +331,7 @@ namespace THCPlugin
       else
         this.cntrl.SendChangeIPPacket(this.DevDcr.Serial);
       this.lbDevices.Items.Clear();
-      this.SelectDevice((DevDescr) null);
+      this.SelectDevice(null);
     }
 
     private void SendDefaultIP()
@@ -347,10 +340,9 @@ namespace THCPlugin
         return;
       THCControl.SendIPDefaultBCast();
       this.lbDevices.Items.Clear();
-      this.SelectDevice((DevDescr) null);
+      this.SelectDevice(null);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     private bool DoUpload(IPDevDescr dev)
     {
       THCControl.SendBootloaderPacket(dev);
@@ -359,7 +351,7 @@ namespace THCPlugin
       flashProgressForm.Show();
       try
       {
-        IFlasher flasher = ((IFlasherFactory) new FlasherFactory()).CreateFlasher((DevDescr) dev);
+        IFlasher flasher = new FlasherFactory().CreateFlasher(dev);
         if (flasher != null)
         {
           flasher.OnCompeleted += new FlasherCompleted(this.Flasher_OnCompeleted);
@@ -374,15 +366,15 @@ namespace THCPlugin
       return false;
     }
 
-    private void Flasher_OnCompeleted(DevDescr dev, [MarshalAs(UnmanagedType.U1)] bool res, string message)
+    private void Flasher_OnCompeleted(DevDescr dev, bool res, string message)
     {
       if (this.lbDevices.InvokeRequired)
       {
-        this.lbDevices.Invoke((Delegate) new FlasherCompleted(this.Flasher_OnCompeleted), (object) dev, (object) res, (object) message);
+        this.lbDevices.Invoke(new FlasherCompleted(this.Flasher_OnCompeleted), dev, res, message);
       }
       else
       {
-        this.Refresh();
+        this.RefreshDevices();
         this.SelectDevice(dev);
       }
     }
@@ -392,7 +384,6 @@ namespace THCPlugin
       return this.DevDcr;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool IsLoggingEnabled()
     {
       return this.cbLogging.Checked;
@@ -413,8 +404,8 @@ namespace THCPlugin
 
     private void ButRefresh_Click(object sender, EventArgs e)
     {
-      this.Refresh();
-      this.SelectDevice((DevDescr) this.DevDcr);
+      this.RefreshDevices();
+      this.SelectDevice(this.DevDcr);
     }
 
     private void LbDevices_SelectedIndexChanged(object sender, EventArgs e)
@@ -444,7 +435,7 @@ namespace THCPlugin
 
     private void THCConfig_Shown(object sender, EventArgs e)
     {
-      this.SelectDevice((DevDescr) this.DevDcr);
+      this.SelectDevice(this.DevDcr);
     }
 
     private void ButResetIP_Click(object sender, EventArgs e)
@@ -465,9 +456,9 @@ namespace THCPlugin
       e.DrawBackground();
       string s = "";
       IPDevDescr dev = (IPDevDescr) listBox.Items[e.Index];
-      if ((object) dev == (object) this.DevDcr && !this.HasAnswer)
+      if (dev == this.DevDcr && !this.HasAnswer)
         s = "(!) ";
-      RectangleF bounds = (RectangleF) e.Bounds;
+      RectangleF bounds = e.Bounds;
       e.Graphics.DrawString(s + dev.ToString() + " (" + dev.Address.ToString() + ")", e.Font, Brushes.Black, bounds, StringFormat.GenericDefault);
       e.DrawFocusRectangle();
     }
@@ -490,7 +481,7 @@ namespace THCPlugin
 
     private void ButActivate_Click(object sender, EventArgs e)
     {
-      if (!FeatureActivator.activate((DevDescr) this.DevDcr, this.tbFeatureCode.Text))
+      if (!FeatureActivator.activate(this.DevDcr, this.tbFeatureCode.Text))
         MessageBox.Show(this.resmgr.GetString("strFeatureError"));
       else
         MessageBox.Show(this.resmgr.GetString("strFeatureSuccess"));

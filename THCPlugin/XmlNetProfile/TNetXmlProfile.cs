@@ -3,7 +3,6 @@ namespace XmlNetProfile
   using System;
   using System.Collections.Specialized;
   using System.IO;
-  using System.Runtime.InteropServices;
   using System.Text;
   using System.Text.RegularExpressions;
   using System.Windows.Forms;
@@ -21,7 +20,7 @@ namespace XmlNetProfile
     public XmlReaderSettings readerSettings;
     public XmlWriterSettings writerSettings;
 
-    public XmlProfile(string fileName, string baseNode, [MarshalAs(UnmanagedType.U1)] bool useSubNode)
+    public XmlProfile(string fileName, string baseNode, bool useSubNode)
     {
       this.filePath = fileName;
       this.profileRoot = baseNode;
@@ -42,35 +41,33 @@ namespace XmlNetProfile
 
     public string CleanInvalidXmlChars2(string input)
     {
-      string str1;
+      string result;
       try
       {
         if (new Regex("[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]").IsMatch(input))
         {
           StringBuilder stringBuilder = new StringBuilder();
           foreach (Match match in new Regex("[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]").Matches(input))
-            stringBuilder.AppendLine(string.Format("- Found '{0}' at position {1} with length {2}", (object) match.Value, (object) match.Index, (object) match.Length));
+            stringBuilder.AppendLine(string.Format("- Found '{0}' at position {1} with length {2}", match.Value, match.Index, match.Length));
           MessageBox.Show((IWin32Window) null, "Invalid XML characters detected in profile " + this.filePath + "\n\n" + stringBuilder.ToString() + "\nThese characters will be automatically deleted!", "XMLNetProfile", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-          string str2 = Regex.Replace(input, "[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]", string.Empty);
-          str1 = str2;
+          result = Regex.Replace(input, "[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]", string.Empty);
         }
         else
-          str1 = input;
+          result = input;
       }
       catch (ArgumentNullException ex)
       {
-        throw new XmlException("from 'CleanInvalidXmlChars()': Error in XML profile validator", (Exception) ex);
+        throw new XmlException("from 'CleanInvalidXmlChars()': Error in XML profile validator", ex);
       }
-      return str1;
+      return result;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool LoadDocument()
     {
       bool flag = true;
       try
       {
-        this.reader = XmlReader.Create((Stream) this.stream, this.readerSettings);
+        this.reader = XmlReader.Create(this.stream, this.readerSettings);
         this.document.Load(this.reader);
       }
       catch (XmlException ex)
@@ -86,7 +83,6 @@ namespace XmlNetProfile
       return flag;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool SaveDocument()
     {
       bool flag = true;
@@ -110,8 +106,7 @@ namespace XmlNetProfile
       return flag;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
-    public bool GetBool(string param, [MarshalAs(UnmanagedType.U1)] bool defValue)
+    public bool GetBool(string param, bool defValue)
     {
       XmlNode xmlNode = this.SelectNode(param);
       bool flag = defValue;
@@ -120,7 +115,6 @@ namespace XmlNetProfile
       return flag;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool GetFlag(string param)
     {
       return this.GetBool(param, false);
@@ -180,22 +174,19 @@ namespace XmlNetProfile
       return str;
     }
 
-    public void SetBool(string param, [MarshalAs(UnmanagedType.U1)] bool val)
+    public void SetBool(string param, bool val)
     {
-      string value = val.ToString();
-      this.SetNodeValue(param, value);
+      this.SetNodeValue(param, val.ToString());
     }
 
     public void SetInt(string param, int val)
     {
-      string value = val.ToString();
-      this.SetNodeValue(param, value);
+      this.SetNodeValue(param, val.ToString());
     }
 
     public void SetDouble(string param, double val)
     {
-      string value = val.ToString();
-      this.SetNodeValue(param, value);
+      this.SetNodeValue(param, val.ToString());
     }
 
     public void SetString(string param, string val)
@@ -206,7 +197,7 @@ namespace XmlNetProfile
     public XmlNode SelectNode(string param)
     {
       StringCollection stringCollection = new StringCollection();
-      XmlNode xmlNode1 = this.document.DocumentElement;
+      XmlNode node = this.document.DocumentElement;
       stringCollection.Add(this.profileRoot);
       if (!this.useSlashPaths)
       {
@@ -214,20 +205,19 @@ namespace XmlNetProfile
       }
       else
       {
-        char[] chArray = new char[1]{ '/' };
-        stringCollection.AddRange(param.Split(chArray));
+        stringCollection.AddRange(param.Split('/'));
       }
       foreach (string name in stringCollection)
       {
-        if (null != xmlNode1)
+        if (null != node)
         {
-          XmlNode xmlNode2 = xmlNode1.FirstChild;
-          while (null != xmlNode2 && !(xmlNode2.Name == name))
-            xmlNode2 = xmlNode2.NextSibling;
-          xmlNode1 = xmlNode2;
+          XmlNode child = node.FirstChild;
+          while (null != child && !(child.Name == name))
+            child = child.NextSibling;
+          node = child;
         }
       }
-      return xmlNode1;
+      return node;
     }
 
     public void SetNodeValue(string param, string value)
@@ -236,7 +226,7 @@ namespace XmlNetProfile
       XmlNode xmlNode = this.document.DocumentElement;
       if (null == xmlNode)
       {
-        xmlNode = (XmlNode) this.document.CreateElement("profile");
+        xmlNode = this.document.CreateElement("profile");
         this.document.AppendChild(xmlNode);
       }
       stringCollection.Add(this.profileRoot);
@@ -246,25 +236,24 @@ namespace XmlNetProfile
       }
       else
       {
-        char[] chArray = new char[1]{ '/' };
-        stringCollection.AddRange(param.Split(chArray));
+        stringCollection.AddRange(param.Split('/'));
       }
       foreach (string str in stringCollection)
       {
         XmlNode newChild = xmlNode.FirstChild;
-        bool flag = false;
+        bool found = false;
         while (newChild != null)
         {
           if (newChild.Name == str)
           {
-            flag = true;
+            found = true;
             break;
           }
           newChild = newChild.NextSibling;
         }
-        if (!flag)
+        if (!found)
         {
-          newChild = (XmlNode) this.document.CreateElement(str);
+          newChild = this.document.CreateElement(str);
           xmlNode.AppendChild(newChild);
         }
         xmlNode = newChild;
