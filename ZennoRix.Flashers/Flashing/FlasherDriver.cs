@@ -55,7 +55,8 @@ namespace Flashing
 
 			try
 			{
-				_Transport.TryOpen();
+				if (!_Transport.TryOpen())
+					ThrowError(ResourceLookup.ResourceLookup.GetString(0));
 
 				result = PrepareWrite();
 
@@ -84,12 +85,12 @@ namespace Flashing
 							result = FlashResult.FE_SUCCESS;
 						}
 
-						RaiseCompleted(FlashResult.FE_SUCCESS);
-						success = true;
+						RaiseCompleted(result);
+						success = result == FlashResult.FE_SUCCESS;
 					}
 				}
 			}
-			catch (FlasherException ex)
+			catch (Exception ex)
 			{
 				FlashResult error = result != FlashResult.FE_SUCCESS ? result : FlashResult.FE_UNKNOWN;
 
@@ -123,7 +124,7 @@ namespace Flashing
 			catch (Exception ex)
 			{
 				FlashResult result = FlashResult.FE_WRITE_PREP_FAILED;
-				RaiseCompleted(result, ex.Message);
+				ThrowError(ex.Message);
 				return result;
 			}
 		}

@@ -116,7 +116,11 @@ namespace FtdiDriver
 			{
 				device_handle.Handle = pHandle;
 				if (FT_SetTimeouts(device_handle.Handle, 500, 50) != 0)
+				{
+					Marshal.FreeHGlobal(pBytes);
+					TryClose();
 					throw new EFTDIException(GetString(1238));
+				}
 			}
 
 			retRes = (device_handle.Handle != null);

@@ -22,7 +22,7 @@ namespace UdpDeviceLink
 
 
         public override bool TryOpen()                        { return true; }
-        public override void Close()                        {              }
+        public override void Close()                        { udp.Close(); }
         public override void Write(byte[] b)                {
             IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, 5002);
             udp.Send(b, b.Length, ep);
