@@ -50,6 +50,7 @@ namespace THCPlugin
         this.cntrl = new THCControl(null, "");
         this.cntrl.OnReceive += new THCControl.ReceiveDataDelegate(this.THCControl_OnReceive);
         this.DiscSemaphore = new Semaphore(0, 1);
+        this.DevDcr = d as IPDevDescr;
         this.SelectDevice(d);
         this.resmgr = new ResourceManager("THCPlugin.Messages", Assembly.GetExecutingAssembly());
         constructed = true;
@@ -325,7 +326,8 @@ namespace THCPlugin
         }
         catch (Exception ex)
         {
-          MessageBox.Show(this.resmgr.GetString("strConfigVerIncompatCaption"));
+          MessageBox.Show(ex.Message);
+          return;
         }
       }
       else

@@ -2,6 +2,7 @@ namespace XmlNetProfile
 {
   using System;
   using System.Collections.Specialized;
+  using System.Globalization;
   using System.IO;
   using System.Text;
   using System.Text.RegularExpressions;
@@ -44,13 +45,13 @@ namespace XmlNetProfile
       string result;
       try
       {
-        if (new Regex("[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]").IsMatch(input))
+        if (new Regex("[^\\u0009\\u000a\\u000d\\u0020-\\uFFFD]|[\\uD800-\\uDBFF](?![\\uDC00-\\uDFFF])|(?<![\\uD800-\\uDBFF])[\\uDC00-\\uDFFF]").IsMatch(input))
         {
           StringBuilder stringBuilder = new StringBuilder();
-          foreach (Match match in new Regex("[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]").Matches(input))
+          foreach (Match match in new Regex("[^\\u0009\\u000a\\u000d\\u0020-\\uFFFD]|[\\uD800-\\uDBFF](?![\\uDC00-\\uDFFF])|(?<![\\uD800-\\uDBFF])[\\uDC00-\\uDFFF]").Matches(input))
             stringBuilder.AppendLine(string.Format("- Found '{0}' at position {1} with length {2}", match.Value, match.Index, match.Length));
           MessageBox.Show((IWin32Window) null, "Invalid XML characters detected in profile " + this.filePath + "\n\n" + stringBuilder.ToString() + "\nThese characters will be automatically deleted!", "XMLNetProfile", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-          result = Regex.Replace(input, "[^\\u0009\\u000a\\u000d\\u0020-\\uD7FF\\uE000-\\uFFFD]", string.Empty);
+          result = Regex.Replace(input, "[^\\u0009\\u000a\\u000d\\u0020-\\uFFFD]|[\\uD800-\\uDBFF](?![\\uDC00-\\uDFFF])|(?<![\\uD800-\\uDBFF])[\\uDC00-\\uDFFF]", string.Empty);
         }
         else
           result = input;
@@ -143,7 +144,7 @@ namespace XmlNetProfile
       XmlNode xmlNode = this.SelectNode(param);
       double num = defValue;
       if (xmlNode != null)
-        num = Convert.ToDouble(xmlNode.InnerText);
+        num = Convert.ToDouble(xmlNode.InnerText, CultureInfo.InvariantCulture);
       return num;
     }
 
@@ -152,7 +153,7 @@ namespace XmlNetProfile
       XmlNode xmlNode = this.SelectNode(param);
       double num = 0.0;
       if (xmlNode != null)
-        num = Convert.ToDouble(xmlNode.InnerText);
+        num = Convert.ToDouble(xmlNode.InnerText, CultureInfo.InvariantCulture);
       return num;
     }
 
@@ -186,7 +187,7 @@ namespace XmlNetProfile
 
     public void SetDouble(string param, double val)
     {
-      this.SetNodeValue(param, val.ToString());
+      this.SetNodeValue(param, val.ToString(CultureInfo.InvariantCulture));
     }
 
     public void SetString(string param, string val)
