@@ -151,10 +151,17 @@ namespace ZennoRix.Communication
             m_connected = false;
         }
 
+        ~CommFTDI()
+        {
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(m_read_buffer);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(m_write_buffer);
+        }
+
         public bool open(string serial_str)
         {
             lock (m_handle_lock)
             {
+                close();
                 string tmp = serial_str + '\0';
                 IntPtr p_serial = System.Runtime.InteropServices.Marshal.AllocHGlobal(tmp.Length + 1);
                 Encoding encoding = Encoding.ASCII;
@@ -175,7 +182,7 @@ namespace ZennoRix.Communication
                         if ((status = FT_SetUSBParameters(this.m_handle, 0, 0)) != FT_STATUS.FT_OK) throw new CommException(String.Format("FT_GetQueueStatus failed with {0} code", status));
                         this.flush();
                     }
-                    catch (CommDiscoverException ex)
+                    catch (CommException ex)
                     {
                         close();
                         throw ex;

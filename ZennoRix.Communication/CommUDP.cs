@@ -62,6 +62,7 @@ namespace ZennoRix.Communication
 				catch
 				{
 				}
+				m_UDP = null;
 			}
 
 			m_Connected = false;
@@ -141,11 +142,13 @@ namespace ZennoRix.Communication
 				IPAddress ipa = addresses[i];
 				if (ipa.AddressFamily == AddressFamily.InterNetwork)
 				{
-					System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
-					socket.Bind(new IPEndPoint(ipa, 0));
+					using (System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp))
+					{
+						socket.Bind(new IPEndPoint(ipa, 0));
 
-					socket.EnableBroadcast = true;
-					socket.SendTo(packet, new IPEndPoint(IPAddress.Broadcast, a_port));
+						socket.EnableBroadcast = true;
+						socket.SendTo(packet, new IPEndPoint(IPAddress.Broadcast, a_port));
+					}
 				}
 			}
 		}
@@ -153,6 +156,7 @@ namespace ZennoRix.Communication
 		public byte[] read()
 		{
 			byte[] answer;
+			if (m_UDP == null) throw new CommClosedException();
 
 			try
 			{
@@ -194,6 +198,7 @@ namespace ZennoRix.Communication
 
 		public void flush()
 		{
+			if (m_UDP == null) throw new CommClosedException();
 			while (m_UDP.Available > 0)
 			{
 				//there were still some pending data
