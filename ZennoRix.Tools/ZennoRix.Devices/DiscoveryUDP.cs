@@ -114,6 +114,10 @@ namespace ZennoRix.Devices
                     {
                         // no problem
                     }
+                    finally
+                    {
+                        s.Close();
+                    }
                 }
             }
 
