@@ -78,8 +78,10 @@ namespace ZennoRix.PlasmaProc
             if (descriptions == null)
             { descriptions = new List<PlasmaProcessDescr>(); }
          }
-         catch 
+         catch (Exception ex)
          {
+            MessageBox.Show(ex.Message, fileName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            this.fileName = null;
             descriptions = new List<PlasmaProcessDescr>();
          }
 

@@ -71,6 +71,7 @@ namespace ZennoRix.PlasmaProc
                         ShowControl(cuttingHeightInput);
                         ShowControl(pitchLabel);
                         ShowControl(altitudeNumeric);
+                        ShowControl(heatLabel);
                         ShowControl(temperatureLabel);
                         ShowControl(durationValue);
                         ShowControl(offsetLabel);

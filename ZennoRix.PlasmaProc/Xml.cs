@@ -123,7 +123,7 @@ namespace ZennoRix.PlasmaProc
             try
             {
                 XmlNode plasmaNodes = xDoc.SelectSingleNode(@"TechnologyXml/PlasmaTechnologies");
-                if (plasmaNodes.HasChildNodes)
+                if (plasmaNodes != null && plasmaNodes.HasChildNodes)
                 {
                     PlasmaProcessDescr process;
 
@@ -225,6 +225,7 @@ namespace ZennoRix.PlasmaProc
 
             catch
             {
+                throw;
             }
 
             return processes;
@@ -248,6 +249,7 @@ namespace ZennoRix.PlasmaProc
                 }
                 catch
                 {
+                    throw;
                 }
             }
 
